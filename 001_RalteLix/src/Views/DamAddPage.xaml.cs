@@ -1,0 +1,30 @@
+using Xamarin.Essentials;
+using Xamarin.Forms;
+using Rg.Plugins.Popup.Extensions;
+using Syncfusion.Data.Extensions;
+
+using RalteLix.Tools;
+using RalteLix.ViewModels;
+using RalteLix.Resources;
+using Syncfusion.SfPopupLayout.XForms;
+
+using static Xamarin.Essentials.Permissions;
+using Syncfusion.SfRating.XForms;
+
+namespace RalteLix.Views
+{
+    /// <summary>
+    /// Dam add page
+    /// </summary>
+    public partial class DamAddPage : BaseContentPage
+    {
+        /// <summary>
+        /// Initialize the Dam add page
+        /// </summary>
+        public DamAddPage()
+        {
+            //Initialize the view
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,10 @@
+using RalteLix.ViewModels;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace RalteLix.Views
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class GroundOverviewPage : ContentPage
+    {}
+}

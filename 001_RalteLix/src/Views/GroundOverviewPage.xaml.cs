@@ -1,0 +1,17 @@
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace RalteLix.Views
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class GroundOverviewPage : ContentPage
+    {
+        public GroundOverviewPage()
+        {
+            InitializeComponent();
+
+            // Hides the bar only when this page is pushed inside a NavigationPage.
+            NavigationPage.SetHasNavigationBar(this, false);
+        }
+    }
+}

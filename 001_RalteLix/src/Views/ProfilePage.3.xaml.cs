@@ -1,0 +1,12 @@
+using RalteLix.Utilities;
+using RalteLix.ViewModels;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace RalteLix.Views
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class ProfilePage : IHasMap
+    {
+    }
+}

@@ -1,0 +1,13 @@
+namespace RalteLix.Common.Models.Tx
+{
+    public enum HomeLocationTypeEnum
+    {
+        /// <summary>
+        /// Negative values mark absence; NotSet and UserNotSet are distinct unset states.
+        /// </summary>
+        Custom = 1,
+        SupportedClub = 0,
+        NotSet = -1,
+        UserNotSet = -2,
+    }
+}

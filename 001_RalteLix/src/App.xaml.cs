@@ -1,6 +1,11 @@
 using System;
 using System.Threading.Tasks;
+using RalteLix.Common.Communication;
+using RalteLix.Services;
 using RalteLix.Services.Interfaces;
+using RalteLix.ViewModels;
+using RalteLix.Views;
+using TinyMessenger;
 using Microsoft.Extensions.Caching.Memory;
 using Prism;
 using Prism.Ioc;
@@ -66,6 +71,47 @@ namespace RalteLix
             {
                 await NavigationService.NavigateAsync("/IntroPage");
             }
+        }
+
+        /// <summary>
+        /// Services are singletons, so the visits batch and the signed-in user are shared by every
+        /// screen. Pages are paired with their view models explicitly, as their names don't
+        /// follow Prism's convention.
+        /// </summary>
+        protected override void RegisterTypes(IContainerRegistry containerRegistry)
+        {
+            containerRegistry.RegisterInstance<IMemoryCache>(memoryCache);
+            containerRegistry.RegisterSingleton<ITinyMessengerHub, TinyMessengerHub>();
+            containerRegistry.RegisterSingleton<ILogger, AppCenterLogger>();
+            containerRegistry.RegisterSingleton<ICacheService, CacheService>();
+            containerRegistry.RegisterSingleton<IErrorService, ErrorService>();
+            containerRegistry.RegisterSingleton<INetworkService, NetworkService>();
+            containerRegistry.RegisterSingleton<AuthStorageService>();
+            containerRegistry.RegisterSingleton<IAuthStorage, AuthStorageService>();
+            containerRegistry.RegisterSingleton<ISessionManager, SessionManager>();
+            containerRegistry.RegisterSingleton<IUnauthorizedHandler, UnauthorizedHandler>();
+            containerRegistry.RegisterSingleton<IApiClientFactory, ApiClientFactory>();
+            containerRegistry.RegisterSingleton<IAuthenticationService, AuthenticationService>();
+            containerRegistry.RegisterSingleton<IAnalyticsLoggingService, AnalyticsLoggingService>();
+            containerRegistry.RegisterSingleton<IAvatarService, AvatarService>();
+            containerRegistry.RegisterSingleton<IVisitsService, VisitsService>();
+            containerRegistry.RegisterSingleton<IClubDataService, ClubDataService>();
+            containerRegistry.RegisterSingleton<IProfileService, ProfileService>();
+            containerRegistry.RegisterSingleton<IUserRegionService, UserRegionService>();
+            containerRegistry.RegisterSingleton<IReviewsService, ReviewsService>();
+            containerRegistry.RegisterSingleton<IFollowsService, FollowsService>();
+            containerRegistry.RegisterSingleton<IFavouritesService, FavouritesService>();
+            containerRegistry.RegisterSingleton<IFeedService, FeedService>();
+            containerRegistry.RegisterSingleton<IContactsService, ContactsService>();
+            containerRegistry.RegisterSingleton<IEntitlementsSettings, EntitlementsSettings>();
+            containerRegistry.RegisterSingleton<IEntitlementsService, EntitlementsService>();
+            containerRegistry.RegisterSingleton<IAnalyticsService, AnalyticsService>();
+            containerRegistry.RegisterSingleton<IAchievementsService, AchievementsService>();
+            containerRegistry.RegisterSingleton<IExportService, ExportService>();
+
+            containerRegistry.RegisterForNavigation<NavigationPage>();
+            containerRegistry.RegisterForNavigation<MainPage>();
+            containerRegistry.RegisterForNavigation<IntroPage, IntroViewModel>();
         }
 
         public async Task RedirectToLogout()

@@ -29,6 +29,11 @@ namespace RalteLix.Services
 
         private ApiClient Client;
 
+        /// <summary>
+        /// The backend's base URL; the RALTELIX_API_BASE environment variable points it elsewhere.
+        /// </summary>
+        private static string ApiBase => System.Environment.GetEnvironmentVariable("RALTELIX_API_BASE") ?? "https://service-api.example/api/";
+
         public ApiClient GetApiClient()
         {
             // A new token needs a new client, because each client is built with the session state
@@ -36,7 +41,7 @@ namespace RalteLix.Services
             // empty.
             if (_currentAuthKey != SessionManager.AuthToken || Client == null)
             {
-                Client = new ApiClient("https://service-api.example/api/", Logger, OfflineCache, Error, Network, SessionManager, UnauthorizedHandler);
+                Client = new ApiClient(ApiBase, Logger, OfflineCache, Error, Network, SessionManager, UnauthorizedHandler);
 
                 _currentAuthKey = SessionManager.AuthToken;
             }

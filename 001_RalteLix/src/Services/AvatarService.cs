@@ -1,5 +1,4 @@
 using RalteLix.Common.Communication;
-using RalteLix.Resources.Common;
 using RalteLix.Services.Interfaces;
 using Microsoft.Extensions.Caching.Memory;
 using Prism.Navigation;

@@ -1,7 +1,6 @@
 using RalteLix.Common.Communication;
 using RalteLix.Common.Models.Tx;
 using RalteLix.Services.Interfaces;
-using RalteLix.Services.Resx;
 using Microsoft.AppCenter.Analytics;
 using Microsoft.AppCenter.Crashes;
 using Microsoft.Extensions.Caching.Memory;

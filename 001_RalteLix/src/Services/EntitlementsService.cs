@@ -2,7 +2,6 @@ using RalteLix.Common;
 using RalteLix.Common.Communication;
 using RalteLix.Common.Models.Tx;
 using RalteLix.Messages;
-using RalteLix.Services.Resx;
 using RalteLix.Utilities;
 using Microsoft.Extensions.Caching.Memory;
 using Plugin.InAppBilling;

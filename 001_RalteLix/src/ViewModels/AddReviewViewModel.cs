@@ -1,6 +1,5 @@
 using RalteLix.Common.Communication;
 using RalteLix.Common.Models.Tx;
-using RalteLix.Common.Validation;
 using RalteLix.Messages;
 using RalteLix.Services.Interfaces;
 using RalteLix.ViewModels.Partials;

@@ -1,7 +1,5 @@
 using RalteLix.Common.Models.Tx;
-using RalteLix.Common.Validation;
 using RalteLix.Messages;
-using RalteLix.Resources;
 using RalteLix.Services.Interfaces;
 using RalteLix.ViewModels.Partials;
 using Prism.Common;
@@ -101,10 +99,8 @@ namespace RalteLix.ViewModels
             {
                 try
                 {
-                    var stats = await _analytics.MatchesSummary();
-                    // The result of this call is discarded, and The92 is never assigned in this
-                    // method.
-                    await _analytics.The92();
+                    var stats = await _analytics.MatchesSummary(Authentication.CurrentUser.Id);
+                    var the92 = await _analytics.The92(Authentication.CurrentUser.Id);
 
                     Device.BeginInvokeOnMainThread(() =>
                     {
@@ -112,6 +108,7 @@ namespace RalteLix.ViewModels
                         TotalMatches = stats.TotalMatches;
                         TotalGoals = stats.TotalGoalsSeen;
                         TotalClubsSeen = stats.TotalClubs;
+                        The92 = new AchievementSummaryViewModel(the92, NavigationService, Authentication.CurrentUser.Id);
 
                         // MostWatched can be null, for example with no matches logged, and then
                         // the previous club is kept.

@@ -1,6 +1,3 @@
-using RalteLix.Enums;
-using RalteLix.Extensions;
-using RalteLix.Resources;
 using RalteLix.Services.Interfaces;
 using RalteLix.ViewModels.Partials;
 using System;

@@ -1,5 +1,4 @@
 using RalteLix.Common.Models.Tx;
-using RalteLix.Common.UserInterface;
 using RalteLix.Messages;
 using RalteLix.Models;
 using RalteLix.Services;

@@ -1,5 +1,4 @@
 using RalteLix.Common.Communication;
-using RalteLix.Common.Models.Ft;
 using RalteLix.Common.Models.Tx;
 using RalteLix.Common.Utilities.Comparers;
 using RalteLix.Models;

@@ -1,5 +1,3 @@
-using RalteLix.Extensions;
-using RalteLix.Resources;
 using RalteLix.Services.Interfaces;
 using Prism.Common;
 using Prism.Mvvm;

@@ -11,8 +11,8 @@ namespace RalteLix.Common.Communication
         /// </summary>
         void RaiseSuccess(
             string message,
-            string actionText,
-            Action clickAction,
+            string actionText = null,
+            Action clickAction = null,
             int delaySeconds = 1);
     }
 }

@@ -14,7 +14,6 @@ using Xamarin.Forms;
 using Xamarin.Forms.Maps;
 using Prism.Services;
 using RalteLix.Messages;
-using RalteLix.Layouts.PlayerStats;
 using RalteLix.Utilities;
 using RalteLix.ViewModels.Partials;
 using Microsoft.AppCenter.Crashes;

@@ -1,10 +1,6 @@
 using RalteLix.Common.Communication;
-using RalteLix.Common.Models.Cs;
 using RalteLix.Common.Models.Tx;
-using RalteLix.Infrastructure.MessageCenter.Events;
-using RalteLix.Resources.Localization;
 using RalteLix.Services.Interfaces;
-using RalteLix.Services.Services;
 using RalteLix.Utilities;
 using RalteLix.Views;
 using Newtonsoft.Json;
@@ -56,7 +52,7 @@ namespace RalteLix.ViewModels.Partials
                 return;
             }
             NavigationParameters navigationParams = new NavigationParameters();
-            await NavigationService.NavigateAsync(nameof(GroundSelectionPage), navigationParams);
+            await NavigationService.NavigateAsync("GroundSelectionPage", navigationParams);
         }
 
 
@@ -68,7 +64,7 @@ namespace RalteLix.ViewModels.Partials
         {
             NavigationParameters navigationParams = new NavigationParameters();
             navigationParams.Add("returnValueKey", returnValueKey);
-            await NavigationService.NavigateAsync(nameof(ClubSelectionPage), navigationParams);
+            await NavigationService.NavigateAsync("ClubSelectionPage", navigationParams);
         }
 
         public ICommand PickClubCommand { get; }

@@ -1,8 +1,5 @@
 using RalteLix.Common.Communication;
-using RalteLix.Common.Models.Cs;
 using RalteLix.Common.Models.Tx;
-using RalteLix.Infrastructure.MessageCenter.Events;
-using RalteLix.Resources.Localization;
 using RalteLix.Services.Interfaces;
 using RalteLix.Utilities;
 using RalteLix.Views;

@@ -143,11 +143,11 @@ namespace RalteLix.ViewModels.Partials
         {
             if (_fi.ClickAction != null)
             {
-                if (_fi.ClickAction.Type == ClickActionType.Navigation)
+                if (_fi.ClickAction.Type == ClickActionType.WebLink)
                 {
                     await OpenBrowser(new Uri(_fi.ClickAction.ExternalLink));
                 }
-                else if (_fi.ClickAction.Type == ClickActionType.StoreRating)
+                else if (_fi.ClickAction.Type == ClickActionType.AppStore)
                 {
                     var appStoreId = Device.RuntimePlatform == Device.iOS ? "APP_STORE_ID" : "ANDROID_PACKAGE_ID";
                     Plugin.StoreReview.CrossStoreReview.Current.OpenStoreListing(appStoreId);

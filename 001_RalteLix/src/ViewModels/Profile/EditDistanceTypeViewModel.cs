@@ -1,8 +1,6 @@
 using System;
 using System.Threading.Tasks;
 using System.Windows.Input;
-using RalteLix.Common.Models.Clubs;
-using RalteLix.Common.Models.Routes;
 using RalteLix.Common.Models.Tx;
 using RalteLix.Services.Interfaces;
 using Prism.Navigation;

@@ -2,7 +2,6 @@ using System;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using RalteLix.Common.Models.Tx;
-using RalteLix.Common.Models.App;
 using RalteLix.Messages;
 using RalteLix.Services.Interfaces;
 using RalteLix.Utilities;

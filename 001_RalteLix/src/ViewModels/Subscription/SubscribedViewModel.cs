@@ -9,11 +9,8 @@ using RalteLix.ViewModels.Partials;
 using Microsoft.Extensions.Caching.Memory;
 using TinyMessenger;
 using Prism.Services;
-using RalteLix.Shared.DataContracts.Auth;
 using Xamarin.CommunityToolkit.ObjectModel;
 using Microsoft.Extensions.Options;
-using RalteLix.Shared.DataContracts.UserProfiles;
-using RalteLix.Shared.Requests.UserProfile;
 
 namespace RalteLix.ViewModels.Subscription
 {

@@ -22,5 +22,29 @@ namespace RalteLix.Common.Models.Tx
         EmailInUse = 7,
 
         InvalidName = 8,
+
+        /// <summary>
+        /// Other names the app uses for the reasons above; each has the value of the reason it
+        /// repeats, so every caller reads the same codes.
+        /// </summary>
+        NoError = None,
+
+        Success = None,
+
+        SUCCESS = None,
+
+        TelephoneNumberInUse = TelephoneInUse,
+
+        TelephoneNumberNotFound = IncorrectTelephone,
+
+        NotFound = IncorrectEmail,
+
+        InvalidTelephoneNumber = InvalidTelephone,
+
+        WrongFormat = InvalidEmail,
+
+        ERROR_BAD_EMAIL = InvalidEmail,
+
+        ERROR_RESERVED_USERNAME = EmailInUse,
     }
 }

@@ -7,5 +7,12 @@ namespace RalteLix.Common.Models.Tx
         /// </summary>
         Metric = 1,
         Imperial = 0,
+
+        /// <summary>
+        /// Other names the app uses for the two values above.
+        /// </summary>
+        Miles = Imperial,
+        Kilometers = Metric,
+        Kilometer = Metric,
     }
 }

@@ -9,5 +9,12 @@ namespace RalteLix.Common.Models.Tx
         SupportedClub = 0,
         NotSet = -1,
         UserNotSet = -2,
+
+        /// <summary>
+        /// Other names the app uses: Coordinates is a custom point, Ground is the supported club's
+        /// ground.
+        /// </summary>
+        Coordinates = Custom,
+        Ground = SupportedClub,
     }
 }

@@ -1,0 +1,9 @@
+using System.Threading.Tasks;
+
+namespace RalteLix.Services.Interfaces
+{
+    public interface IExportService
+    {
+        Task ExportAllToXls(int userId);
+    }
+}

@@ -1,0 +1,43 @@
+using RalteLix.Common.Communication;
+using RalteLix.Services.Interfaces;
+using Microsoft.Extensions.Caching.Memory;
+using Prism.Navigation;
+using TinyMessenger;
+
+namespace RalteLix.Services
+{
+    /// <summary>
+    /// What every API-backed service shares: the API client factory, the signed-in user and the
+    /// message hub.
+    /// </summary>
+    public abstract class ServiceBase
+    {
+        protected INavigationService Navigation;
+        protected IMemoryCache Cache;
+        protected ICacheService OfflineCache;
+        protected IErrorService Error;
+        protected INetworkService Network;
+        protected IAuthenticationService Authentication;
+        protected IApiClientFactory Api;
+        protected ITinyMessengerHub Messaging;
+
+        protected ServiceBase(INavigationService navigation,
+            IMemoryCache cache,
+            ICacheService offlineCache,
+            IErrorService error,
+            INetworkService network,
+            IAuthenticationService authentication,
+            IApiClientFactory apiClientFactory,
+            ITinyMessengerHub messaging)
+        {
+            Navigation = navigation;
+            Cache = cache;
+            OfflineCache = offlineCache;
+            Error = error;
+            Network = network;
+            Authentication = authentication;
+            Api = apiClientFactory;
+            Messaging = messaging;
+        }
+    }
+}

@@ -1,0 +1,12 @@
+using Xamarin.Forms;
+
+namespace RalteLix.Utilities
+{
+    /// <summary>
+    /// A page with an area that can be captured as an image.
+    /// </summary>
+    public interface IHasSnapshotArea
+    {
+        VisualElement VisualElement { get; }
+    }
+}

@@ -1,0 +1,8 @@
+namespace RalteLix.ViewModels.Partials
+{
+    public enum ImageOrientation
+    {
+        Portrait,
+        Landscape,
+    }
+}

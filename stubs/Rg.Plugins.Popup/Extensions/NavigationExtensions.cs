@@ -1,0 +1,17 @@
+// Stand-in for Rg.Plugins.Popup's INavigation extensions: open and close popups from any page's Navigation.
+using System.Threading.Tasks;
+using Rg.Plugins.Popup.Pages;
+using Rg.Plugins.Popup.Services;
+using Xamarin.Forms;
+
+namespace Rg.Plugins.Popup.Extensions
+{
+    public static class NavigationExtensions
+    {
+        public static Task PushPopupAsync(this INavigation navigation, PopupPage page, bool animate = true)
+            => PopupNavigation.Instance.PushAsync(page, animate);
+
+        public static Task PopPopupAsync(this INavigation navigation, bool animate = true)
+            => PopupNavigation.Instance.PopAsync(animate);
+    }
+}

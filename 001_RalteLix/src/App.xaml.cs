@@ -112,6 +112,23 @@ namespace RalteLix
             containerRegistry.RegisterForNavigation<NavigationPage>();
             containerRegistry.RegisterForNavigation<MainPage>();
             containerRegistry.RegisterForNavigation<IntroPage, IntroViewModel>();
+
+            // Sign-in and registration
+
+            // Grounds
+
+            // Matches
+
+            // Reviews
+
+            // Feed
+
+            // Friends and ranking
+
+            // Profile
+
+            // Profile editing and subscription
+
         }
 
         public async Task RedirectToLogout()

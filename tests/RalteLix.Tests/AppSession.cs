@@ -1,6 +1,11 @@
 using System;
 using System.IO;
+using Newtonsoft.Json;
+using RalteLix.Common.Authentication;
+using RalteLix.Common.Communication;
+using RalteLix.Common.Models.Tx;
 using RalteLix.Server;
+using Xamarin.Essentials;
 using RalteLix.StandIn.Host;
 using Xunit;
 
@@ -39,6 +44,26 @@ namespace RalteLix.Tests
             Host.Dispose();
             return Start();
         }
+
+        /// <summary>
+        /// Registers a member on the server (by email, with the code the server sends) and stores
+        /// them as the phone's signed-in user, as a finished sign-in leaves them. Returns the user.
+        /// </summary>
+        public User Register(string name, string email, bool storeAsSignedIn = true)
+        {
+            var client = new ApiClient(Server.BaseUrl, null, null, null, null, new Session(), null);
+            client.RegisterStepOne(name, email, null, "GB", true).GetAwaiter().GetResult();
+            var response = client.RegisterStepTwo(name, email, null, "GB", Server.LastCodeFor(email), true, "1.0.0", ClientTypes.Android).GetAwaiter().GetResult();
+            if (storeAsSignedIn)
+            {
+                Preferences.Set("AuthCode", response.AuthorisationToken);
+                Preferences.Set("UserInfo", JsonConvert.SerializeObject(response.User));
+            }
+
+            return response.User;
+        }
+
+        private class Session : ISessionManager { public string AuthToken { get; set; } }
 
         public T Resolve<T>() => Host.OnLoop(() => ((App)Host.App).Container.Resolve<T>());
 

@@ -1,9 +1,7 @@
 using Xamarin.Forms;
 using Syncfusion.XlsIO;
-using Syncfusion.Drawing;
 
 using RalteLix.Models;
-using RalteLix.Tools;
 using Acr.UserDialogs;
 
 using Microsoft.AppCenter.Analytics;

@@ -1,12 +1,8 @@
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Rg.Plugins.Popup.Extensions;
-using Syncfusion.Data.Extensions;
 
-using RalteLix.Tools;
 using RalteLix.ViewModels;
-using RalteLix.Resources;
-using Syncfusion.SfPopupLayout.XForms;
 
 using static Xamarin.Essentials.Permissions;
 using Syncfusion.SfRating.XForms;

@@ -1,14 +1,11 @@
 using Xamarin.Forms;
 using Rg.Plugins.Popup.Extensions;
 
-using RalteLix.Tools;
 using RalteLix.ViewModels;
-using RalteLix.Resources;
 using Xamarin.Essentials;
 using Acr.UserDialogs;
 
 using static Xamarin.Essentials.Permissions;
-using Syncfusion.SfPopupLayout.XForms;
 
 namespace RalteLix.Views
 {

@@ -1,7 +1,6 @@
 using RalteLix.Models;
 using RalteLix.ViewModels;
 using Acr.UserDialogs;
-using RalteLix.Tools;
 
 using Syncfusion.SfRating.XForms;
 

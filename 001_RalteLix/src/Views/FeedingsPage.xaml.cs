@@ -4,14 +4,10 @@ using FFImageLoading.Forms;
 using FFImageLoading.Transformations;
 using Xamarin.CommunityToolkit.Behaviors;
 
-using RalteLix.Tools;
 using RalteLix.ViewModels;
-using RalteLix.Resources;
-using Syncfusion.SfPopupLayout.XForms;
 using Xamarin.Essentials;
 using static Xamarin.Essentials.Permissions;
 using Rg.Plugins.Popup.Extensions;
-using Syncfusion.Data.Extensions;
 
 namespace RalteLix.Views
 {

@@ -116,6 +116,15 @@ namespace RalteLix
             // Sign-in and registration
 
             // Grounds
+            containerRegistry.RegisterForNavigation<AddGroundsPage, AddGroundsViewModel>();
+            containerRegistry.RegisterForNavigation<GroundsByCountryPage, GroundsByCountryViewModel>();
+            containerRegistry.RegisterForNavigation<GroundsByLeaguePage, GroundsByLeagueViewModel>();
+            containerRegistry.RegisterForNavigation<GroundsByClubPage, GroundsByClubViewModel>();
+            containerRegistry.RegisterForNavigation<GroundsBySearchPage, GroundsBySearchViewModel>();
+            containerRegistry.RegisterForNavigation<GroundsByAdvancedSearchPage, GroundsByAdvancedSearchViewModel>();
+            containerRegistry.RegisterForNavigation<ClubsNearbyPage, ClubsNearbyViewModel>();
+            containerRegistry.RegisterForNavigation<GroundOverviewPage, GroundOverviewViewModel>();
+            containerRegistry.RegisterForNavigation<FavouritesPage, FavouritesViewModel>();
 
             // Matches
 

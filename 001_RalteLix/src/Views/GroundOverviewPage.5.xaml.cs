@@ -1,16 +1,5 @@
-using RalteLix.Common.Models;
-using RalteLix.ViewModels;
-using RalteLix.ViewModels.Partials;
-using RalteLix.Pages;
-using Xamarin.CommunityToolkit.Helpers;
-using Syncfusion.DataSource.Extensions;
-using Syncfusion.ListView.XForms;
 using Syncfusion.XForms.Buttons;
-using Xamarin.Essentials;
 using Xamarin.Forms;
-using System.Resources;
-using RalteLix.Resources;
-using RalteLix.ViewModels.Base;
 
 namespace RalteLix.Views
 {

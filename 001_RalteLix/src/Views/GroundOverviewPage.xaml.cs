@@ -12,6 +12,9 @@ namespace RalteLix.Views
 
             // Hides the bar only when this page is pushed inside a NavigationPage.
             NavigationPage.SetHasNavigationBar(this, false);
+
+            // The review options come from the member piece .5.
+            reviewOptionsPopup.PopupView.ContentTemplate = CreateReviewOptionsTemplate();
         }
     }
 }

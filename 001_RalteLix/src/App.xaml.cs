@@ -120,6 +120,9 @@ namespace RalteLix
             // Matches
 
             // Reviews
+            containerRegistry.RegisterForNavigation<AddReviewPage, AddReviewViewModel>();
+            containerRegistry.RegisterForNavigation<EditReviewPage, EditReviewViewModel>();
+            containerRegistry.RegisterForNavigation<ReviewsPage, ReviewsViewModel>();
 
             // Feed
 

@@ -159,6 +159,7 @@ namespace RalteLix.ViewModels
                 // "groundId" is required on first navigation; a missing or non-numeric value
                 // throws here.
                 GroundId = int.Parse(parameters["groundId"].ToString());
+                GroundName = parameters.GetValue<string>("groundName");
                 parameters.TryGetValue("rating", out InitialRating);
                 // A passed rating of 0 or less leaves the default Rating in place.
                 if (InitialRating > 0)

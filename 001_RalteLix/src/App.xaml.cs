@@ -124,6 +124,9 @@ namespace RalteLix
             // Feed
 
             // Friends and ranking
+            containerRegistry.RegisterForNavigation<RankingPage, RankingViewModel>();
+            containerRegistry.RegisterForNavigation<FollowsPage, FollowsViewModel>();
+            containerRegistry.RegisterForNavigation<AddFriendsPage, ContactsViewModel>();
 
             // Profile
 

@@ -61,5 +61,17 @@ namespace RalteLix.Services
             Cache.Remove(CacheKeys.Follow.Follows);
             return await Api.GetApiClient().RemoveFollow(Authentication.CurrentUser.Id, userId);
         }
+
+        /// <summary>Who follows the user, as the signed-in user sees them.</summary>
+        public async Task<List<Friend>> Followers(int userId, int skip, int take)
+        {
+            return await Api.GetApiClient().Followers(Authentication.CurrentUser.Id, userId, skip, take);
+        }
+
+        /// <summary>Whom the user follows, as the signed-in user sees them.</summary>
+        public async Task<List<Friend>> Following(int userId, int skip, int take)
+        {
+            return await Api.GetApiClient().Following(Authentication.CurrentUser.Id, userId, skip, take);
+        }
     }
 }

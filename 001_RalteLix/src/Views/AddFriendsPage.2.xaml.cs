@@ -10,12 +10,10 @@ using Syncfusion.XForms.TextInputLayout;
 using Xamarin.CommunityToolkit.Behaviors;
 using Xamarin.Forms;
 using Xamarin.Forms.PlatformConfiguration;
-using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 using Xamarin.Forms.Xaml;
 
 namespace RalteLix.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class AddFriendsPage : ContentPage
     {
         /// <summary>
@@ -34,8 +32,8 @@ namespace RalteLix.Views
         private void InitializeComponent()
         {
             var boolInversionConverter = new BoolInversionConverter();
-            var activeContactTemplate = new DataTemplate(LoadActiveContactTemplate);
-            var contactTemplate = new DataTemplate(LoadContactTemplate);
+            var activeContactTemplate = new DataTemplate(LoadDataTemplate);
+            var contactTemplate = new DataTemplate(new be { parentValues = new object[] { this }, root = this }.LoadDataTemplate);
             var templateSelector = new ContactTemplateSelector
             {
                 RichTemplate = activeContactTemplate,
@@ -51,7 +49,7 @@ namespace RalteLix.Views
 
             Title = "Find and connect";
             NavigationPage.SetHasBackButton(this, false);
-            On<iOS>().SetUseSafeArea(true);
+            Xamarin.Forms.PlatformConfiguration.iOSSpecific.Page.SetUseSafeArea(On<iOS>(), true);
 
             var rootGrid = new Grid
             {

@@ -18,5 +18,9 @@ namespace RalteLix.Views
             // effect.
             NavigationPage.SetHasNavigationBar(this, false);
         }
+
+        private CollectionView contactsList;
+
+        private sealed partial class be { internal object[] parentValues; internal AddFriendsPage root; }
     }
 }

@@ -123,9 +123,8 @@ namespace RalteLix.Views {
                 }
                 lookup.Add(Application.Current);
                 foreach (var candidate in lookup) {
-                    // Providers whose resources were never created are skipped rather than made
-                    // here.
-                    if (candidate is IResourcesProvider provider && provider.IsResourcesCreated && provider.Resources.TryGetValue(key, out var value)) {
+                    var resources = candidate is VisualElement visual ? visual.Resources : (candidate as Application)?.Resources;
+                    if (resources != null && resources.TryGetValue(key, out var value)) {
                         return value;
                     }
                 }

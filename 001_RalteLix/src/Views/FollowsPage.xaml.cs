@@ -2,7 +2,6 @@ using RalteLix.ViewModels;
 
 using Rg.Plugins.Popup.Pages;
 
-using Xamarin.CommunityToolkit.Extensions;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
@@ -19,5 +18,7 @@ namespace RalteLix.Views
             // show theirs.
             NavigationPage.SetHasNavigationBar(this, false);
         }
+
+        private sealed partial class cb { internal object[] parentValues; internal FollowsPage root; }
     }
 }

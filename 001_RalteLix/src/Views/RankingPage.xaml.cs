@@ -1,4 +1,5 @@
 using Xamarin.Forms;
+using Xamarin.Forms.Internals;
 using Xamarin.Forms.Xaml;
 
 namespace RalteLix.Views
@@ -11,6 +12,22 @@ namespace RalteLix.Views
             InitializeComponent();
             // Hides the bar only when this page is hosted inside a NavigationPage.
             Xamarin.Forms.NavigationPage.SetHasNavigationBar(this, false);
+
+            // The row templates are built in code (RankingPage.cs, .4, .6, .8): each fills its
+            // placeholder DataTemplate, which the selectors already hold.
+            LoadTemplate("ClubMeTemplate", new dg { parentValues = new object[] { this }, root = this }.LoadDataTemplate);
+            LoadTemplate("ClubFriendTemplate", new dh { parentValues = new object[] { this }, root = this }.LoadDataTemplate);
+            LoadTemplate("RankedPersonHighlightedTemplate", new dj { parentValues = new object[] { this }, root = this }.LoadDataTemplate);
+            LoadTemplate("RankedSeperatorTemplate", new RankingRowTemplate { parentValues = new object[] { this }, root = this }.LoadDataTemplate);
         }
+
+        private void LoadTemplate(string key, System.Func<object> load)
+        {
+            ((IDataTemplate)Resources[key]).LoadTemplate = load;
+        }
+
+        private sealed partial class dg { internal object[] parentValues; internal RankingPage root; }
+        private sealed partial class dh { internal object[] parentValues; internal RankingPage root; }
+        private sealed partial class dj { internal object[] parentValues; internal RankingPage root; }
     }
 }

@@ -15,5 +15,9 @@ namespace RalteLix.Services.Interfaces
         Task<bool> FollowUser(int userId);
 
         Task<bool> UnfollowUser(int userId);
+
+        Task<List<Friend>> Followers(int userId, int skip, int take);
+
+        Task<List<Friend>> Following(int userId, int skip, int take);
     }
 }

@@ -126,6 +126,16 @@ namespace RalteLix
             // Friends and ranking
 
             // Profile
+            containerRegistry.RegisterForNavigation<ProfilePage, ProfileViewModel>();
+            containerRegistry.RegisterForNavigation<GroundsPage, GroundsViewModel>();
+            containerRegistry.RegisterForNavigation<ToursPage, ToursViewModel>();
+            containerRegistry.RegisterForNavigation<ProgressPage, ProgressViewModel>();
+            containerRegistry.RegisterForNavigation<ProgressDetailPage, ProgressDetailViewModel>();
+            containerRegistry.RegisterForNavigation<MapDistancePage, MapDistanceViewModel>();
+            containerRegistry.RegisterForNavigation<SeasonSelectionPage, ViewModels.Onboarding.SeasonSelectionViewModel>();
+            containerRegistry.RegisterForNavigation<AnalyticsPage, AnalyticsViewModel>();
+            containerRegistry.RegisterForNavigation<StatsPage, StatsViewModel>();
+            containerRegistry.RegisterForNavigation<ExportPage, ViewModels.Modals.ExportViewModel>();
 
             // Profile editing and subscription
 

@@ -7,7 +7,6 @@ using System.Windows.Input;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Syncfusion.XForms.Border;
-using RalteLix.Resources;
 using RalteLix.Utilities;
 using RalteLix.Converters;
 using FFImageLoading.Forms;

@@ -48,9 +48,21 @@ namespace RalteLix.Services
             return await Api.GetApiClient().SeasonSummary(Authentication.CurrentUser.Id, targetUserId, startYear, endYear);            
         }
 
-        public Task<AchievementSummary> The92(int userId)
+        /// <summary>
+        /// The 92 is every league ground together: the server's league achievements summed, leaving
+        /// out the global ones (lost grounds, season challenges). For example, leagues of 4 and 3
+        /// grounds with 2 and 1 visited give 3 of 7.
+        /// </summary>
+        public async Task<AchievementSummary> The92(int userId)
         {
-            throw new NotImplementedException();
+            var leagues = (await Api.GetApiClient().UserAchievementsSummary(userId)).Where(a => !a.GlobalOverride).ToList();
+
+            return new AchievementSummary
+            {
+                Name = "The 92",
+                Required = leagues.Sum(a => a.Required),
+                Achieved = leagues.Sum(a => a.Achieved)
+            };
         }
 
         /// <summary>

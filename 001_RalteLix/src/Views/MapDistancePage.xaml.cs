@@ -3,7 +3,6 @@ using Xamarin.Forms.Xaml;
 
 namespace RalteLix.Views
 {
-	[XamlFilePath("Views/MapDistancePage.xaml")]
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class MapDistancePage : ContentPage, Utilities.IHasMap
     {

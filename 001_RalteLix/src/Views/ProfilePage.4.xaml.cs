@@ -1,15 +1,12 @@
 using RalteLix.Controls;
-using RalteLix.Services.Data;
 using RalteLix.Utilities;
 using RalteLix.ViewModels;
 using RalteLix.ViewModels.Partials;
-using Xamarin.CommunityToolkit.Extensions;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using System.Runtime.CompilerServices;
 using FFImageLoading.Forms;
-using Xamarin.CommunityToolkit.UI.Views;
 using FFImageLoading.Transformations;
 using Prism.Mvvm;
 using static Xamarin.Forms.PlatformConfiguration.iOSSpecific.Page;
@@ -18,14 +15,8 @@ using Syncfusion.XForms.Buttons;
 
 namespace RalteLix.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ProfilePage : ContentPage, IHasMap
     {
-        public ProfilePage()
-        {
-            InitializeComponent();
-        }
-
         /// <summary>
         /// Builds the edit/delete menu for a selected review. Every call of the factory creates
         /// fresh buttons, so no view is shared between template instances.

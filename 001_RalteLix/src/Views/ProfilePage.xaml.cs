@@ -11,6 +11,8 @@ namespace RalteLix.Views
     {
       InitializeComponent();
       NavigationPage.SetHasNavigationBar(this, false);
+      BindableLayout.SetItemTemplate(reviews, LoadDataTemplate());
+      reviewOptions.Content = (View)CreateReviewOptionsTemplate().CreateContent();
     }
 
     /// <summary>

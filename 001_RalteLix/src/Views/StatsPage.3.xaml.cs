@@ -6,7 +6,6 @@ using Xamarin.Forms.Xaml;
 
 namespace RalteLix.Views
 {
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class StatsPage : ContentPage, Utilities.IHasSnapshotArea
 	{
 		/// <summary>

@@ -3,7 +3,6 @@ using Xamarin.Forms.Xaml;
 using RalteLix.Utilities;
 using Xamarin.Essentials;
 using Sharpnado.TaskLoaderView;
-using Xamarin.Essentials.Implementation;
 using Xamarin.Forms.Internals;
 
 namespace RalteLix.Views
@@ -15,7 +14,8 @@ namespace RalteLix.Views
         {
             InitializeComponent();
 
-            NavigationPage.SetHasNavigationBar(this, false);          
+            NavigationPage.SetHasNavigationBar(this, false);
+            BindableLayout.SetItemTemplate(topClubs, new DataTemplate(CreateViewedClubItem));
         }
 
         /// <summary>

@@ -128,6 +128,20 @@ namespace RalteLix
             // Profile
 
             // Profile editing and subscription
+            containerRegistry.RegisterForNavigation<Views.Profile.EditProfilePage, ViewModels.Profile.EditProfileViewModel>();
+            containerRegistry.RegisterForNavigation<Views.Profile.EditNamePage, ViewModels.Profile.EditNameViewModel>();
+            containerRegistry.RegisterForNavigation<Views.Profile.EditEmailPage, ViewModels.Profile.EditEmailViewModel>();
+            containerRegistry.RegisterForNavigation<Views.Profile.EditContactFieldVerifyPage, ViewModels.Profile.EditContactFieldVerifyViewModel>();
+            containerRegistry.RegisterForNavigation<Views.Profile.EditTelephonePage, ViewModels.Onboarding.EditTelephoneViewModel>();
+            containerRegistry.RegisterForNavigation<Views.Profile.EditTelephoneVerifyPage, ViewModels.Profile.EditTelephoneVerifyViewModel>();
+            containerRegistry.RegisterForNavigation<Views.Profile.EditProfileImagePage, ViewModels.Profile.EditProfileImageViewModel>();
+            containerRegistry.RegisterForNavigation<Views.Profile.EditClubPage, ViewModels.Profile.EditClubViewModel>();
+            containerRegistry.RegisterForNavigation<Views.Profile.EditLocationPage, ViewModels.Profile.EditLocationViewModel>();
+            containerRegistry.RegisterForNavigation<Views.Profile.EditDistanceTypePage, ViewModels.Profile.EditDistanceTypeViewModel>();
+            containerRegistry.RegisterForNavigation<Views.Profile.DeleteAccountFeedbackPage, ViewModels.Profile.DeleteAccountFeedbackViewModel>();
+            containerRegistry.RegisterForNavigation<Views.Profile.DeleteAccountPage, ViewModels.Profile.DeleteAccountViewModel>();
+            containerRegistry.RegisterForNavigation<Views.Subscription.EditSubscriptionPage, ViewModels.Subscription.EditSubscriptionViewModel>();
+            containerRegistry.RegisterForNavigation<Views.Subscription.SubscribedPage, ViewModels.Subscription.SubscribedViewModel>();
 
         }
 

@@ -191,7 +191,7 @@ namespace RalteLix.Services
         /// <summary>
         /// Returns null if either the number or the region is empty. Otherwise it gives "+"
         /// followed by the country code and the national number, e.g. "07700 900123" with region
-        /// "GB" becomes "+447700900123".
+        /// "GB" becomes "+447700900123". A number that cannot be read throws InvalidTelephoneNumberException.
         /// </summary>
         private string SanitizedNumber(string telephoneNumber, string regionCode)
         {
@@ -200,7 +200,15 @@ namespace RalteLix.Services
                 return null;
             }
 
-            var number = phoneNumberUtil.Parse(telephoneNumber, regionCode);
+            PhoneNumber number;
+            try
+            {
+                number = phoneNumberUtil.Parse(telephoneNumber, regionCode);
+            }
+            catch (NumberParseException)
+            {
+                throw new Exceptions.InvalidTelephoneNumberException();
+            }
             return $"+{number.CountryCode}{number.NationalNumber}";
         }
 

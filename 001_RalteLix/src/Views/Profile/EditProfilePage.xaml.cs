@@ -1,9 +1,7 @@
 using System;
-using Prism.Services.Dialogs;
 using RalteLix.ViewModels.Profile;
 using Rg.Plugins.Popup.Contracts;
 using Rg.Plugins.Popup.Extensions;
-using RalteLix.Common.Localisation;
 using Xamarin.Forms.Xaml;
 using Xamarin.Forms;
 using RalteLix.Common;
@@ -11,9 +9,7 @@ using Xamarin.Essentials;
 using Plugin.ContactService.Shared;
 using Plugin.Media.Abstractions;
 using RalteLix.Models;
-using RalteLix.Views.Utils;
 using Prism.Navigation;
-using RalteLix.Helpers;
 
 namespace RalteLix.Views.Profile
 {
@@ -113,7 +109,9 @@ namespace RalteLix.Views.Profile
             subscriptionIssueButton.SetBinding(Button.CommandProperty, nameof(EditProfileViewModel.SubscriptionIssueClickedCommand));
             var subscribeButton = new Button { Text = "Subscribe" };
             subscribeButton.SetBinding(Button.CommandProperty, nameof(EditProfileViewModel.SubscriptionClickedCommand));
-            var freeSection = new StackLayout { Children = { subscriptionStatus, subscriptionIssueButton, subscribeButton } };
+            var restoreButton = new Button { Text = "Restore purchases" };
+            restoreButton.SetBinding(Button.CommandProperty, nameof(EditProfileViewModel.CheckForSubscriptionClickedCommand));
+            var freeSection = new StackLayout { Children = { subscriptionStatus, subscriptionIssueButton, subscribeButton, restoreButton } };
             // This mirrors proSection's UserIsPro binding, so subscribers see the pro section and
             // everyone else sees the free section, never both.
             freeSection.Triggers.Add(CreateHiddenWhen(typeof(StackLayout), nameof(EditProfileViewModel.UserIsPro)));

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Net.Http;
+using System.Threading;
 using Prism.Ioc;
 using RalteLix.Common.Communication;
 using RalteLix.Common.Models.Tx;
@@ -36,6 +37,17 @@ namespace RalteLix.Tests
 
         internal static void ProbeLogoutPage(AppSession app) =>
             app.Resolve<IContainerRegistry>().RegisterForNavigation<LogoutProbePage>("LogoutPage");
+
+        /// <summary>Types into the team search and waits out the page's stopped-typing delay for the results.</summary>
+        private static void SearchTeam(AppSession app, string text)
+        {
+            var screen = app.Host.Type("find your team", text);
+            for (var i = 0; i < 40 && !screen.Contains("[Select]"); i++)
+            {
+                Thread.Sleep(250);
+                screen = app.Host.Screen();
+            }
+        }
 
         [Fact]
         public void NameChangeShows_EmptyNameIsRefused()
@@ -124,8 +136,8 @@ namespace RalteLix.Tests
             using var app = new AppSession();
             OpenSettings(app);
             app.Host.FindAndTap("Select club");
-            app.Host.Type("find your team", "Foundry");
-            var screen = app.Host.FindAndTap("Select");
+            SearchTeam(app, "Foundry");
+            var screen = app.Host.FindAndTap("[Select]");
             Assert.Contains("(EditProfilePage)", screen);
             Assert.Contains("Foundry Athletic", screen);
             Assert.Contains("Foundry Athletic's ground", screen);
@@ -151,8 +163,8 @@ namespace RalteLix.Tests
 
             app.Host.FindAndTap("Home location");
             app.Host.FindAndTap("Select your team");
-            app.Host.Type("find your team", "Foundry");
-            app.Host.FindAndTap("Select");
+            SearchTeam(app, "Foundry");
+            app.Host.FindAndTap("[Select]");
             app.Host.FindAndTap("My team's ground");
             screen = app.Host.FindAndTap("Save and update");
             Assert.Contains("(EditProfilePage)", screen);

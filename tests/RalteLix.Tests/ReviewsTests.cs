@@ -74,6 +74,18 @@ namespace RalteLix.Tests
             File.WriteAllBytes(Path.Combine(media, "a.png"), Convert.FromBase64String(
                 "iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAIAAACQd1PeAAAADElEQVR4nGP4z8AAAAMBAQDJ/pLvAAAAAElFTkSuQmCC"));
             Environment.SetEnvironmentVariable("RALTELIX_MEDIA_DIR", media);
+            try
+            {
+                AddReviewWithPhoto();
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("RALTELIX_MEDIA_DIR", null);
+            }
+        }
+
+        private static void AddReviewWithPhoto()
+        {
             using var app = new AppSession();
             var user = app.Register("Ann Fan", "ann@example.test");
             app.Start();

@@ -114,6 +114,16 @@ namespace RalteLix
             containerRegistry.RegisterForNavigation<IntroPage, IntroViewModel>();
 
             // Sign-in and registration
+            containerRegistry.RegisterForNavigation<Views.Onboarding.LoginByEmailPage, ViewModels.Onboarding.LoginByEmailViewModel>();
+            containerRegistry.RegisterForNavigation<Views.Onboarding.LoginPage, ViewModels.Onboarding.LoginViewModel>();
+            containerRegistry.RegisterForNavigation<Views.Onboarding.LoginConfirmPage, ViewModels.Onboarding.LoginConfirmViewModel>();
+            containerRegistry.RegisterForNavigation<Views.Onboarding.RegisterPage, ViewModels.Onboarding.RegisterViewModel>();
+            containerRegistry.RegisterForNavigation<Views.Onboarding.RegionSelectionPage, ViewModels.Onboarding.RegionSelectionViewModel>();
+            containerRegistry.RegisterForNavigation<Views.Onboarding.RegisterByEmailConfirmPage, ViewModels.Onboarding.RegisterByEmailConfirmViewModel>();
+            containerRegistry.RegisterForNavigation<Views.Onboarding.RegisterConfirmPage, ViewModels.Onboarding.RegisterConfirmViewModel>();
+            containerRegistry.RegisterForNavigation<Views.Onboarding.RegisterSuccessPage, ViewModels.Onboarding.RegisterSuccessViewModel>();
+            containerRegistry.RegisterForNavigation<VerifyEmailPage, VerifyEmailViewModel>();
+            containerRegistry.RegisterForNavigation<LogoutPage, LogoutViewModel>();
 
             // Grounds
 

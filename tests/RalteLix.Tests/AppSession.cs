@@ -22,6 +22,8 @@ namespace RalteLix.Tests
         public StandInServerHandle Server { get; }
         public HostSession Host { get; private set; }
         public string DataDir { get; }
+        /// <summary>What the platform head registers before the app does (Android's MainActivity passes one).</summary>
+        public Prism.IPlatformInitializer Platform { get; set; }
 
         public AppSession(StandInServerHandle server = null, string dataDir = null)
         {
@@ -34,7 +36,7 @@ namespace RalteLix.Tests
         /// <summary>Starts the app and returns its first screen.</summary>
         public string Start()
         {
-            Host = new HostSession(() => new App(null));
+            Host = new HostSession(() => new App(Platform));
             return Host.Start();
         }
 
@@ -49,11 +51,11 @@ namespace RalteLix.Tests
         /// Registers a member on the server (by email, with the code the server sends) and stores
         /// them as the phone's signed-in user, as a finished sign-in leaves them. Returns the user.
         /// </summary>
-        public User Register(string name, string email, bool storeAsSignedIn = true)
+        public User Register(string name, string email, bool storeAsSignedIn = true, string telephone = null)
         {
             var client = new ApiClient(Server.BaseUrl, null, null, null, null, new Session(), null);
-            client.RegisterStepOne(name, email, null, "GB", true).GetAwaiter().GetResult();
-            var response = client.RegisterStepTwo(name, email, null, "GB", Server.LastCodeFor(email), true, "1.0.0", ClientTypes.Android).GetAwaiter().GetResult();
+            client.RegisterStepOne(name, email, telephone, "GB", true).GetAwaiter().GetResult();
+            var response = client.RegisterStepTwo(name, email, telephone, "GB", Server.LastCodeFor(email), true, "1.0.0", ClientTypes.Android).GetAwaiter().GetResult();
             if (storeAsSignedIn)
             {
                 Preferences.Set("AuthCode", response.AuthorisationToken);

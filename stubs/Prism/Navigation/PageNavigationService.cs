@@ -98,6 +98,9 @@ namespace Prism.Navigation
             foreach (var popup in oldPopups.AsEnumerable().Reverse())
                 await PopupNavigation.Instance.RemovePageAsync(popup);
             (oldModals.LastOrDefault() ?? oldMain)?.SendDisappearing();
+            // A new main page takes the screen whole, as a phone's platform clears its modal stack.
+            foreach (var _ in oldModals)
+                await oldMain.Navigation.PopModalAsync(false);
             app.MainPage = target;
             target.SendAppearing();
 

@@ -1,10 +1,8 @@
 using RalteLix.ViewModels.Onboarding;
 using Xamarin.Forms;
 using Xamarin.Forms.PlatformConfiguration;
-using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 using Xamarin.Forms.Xaml;
 using Xamarin.Essentials;
-using static RalteLix.Helpers.ProportionHelper;
 
 namespace RalteLix.Views.Onboarding
 {

@@ -1,7 +1,6 @@
 using RalteLix.Utilities;
 using RalteLix.ViewModels.Partials;
 using Rg.Plugins.Popup.Pages;
-using Xamarin.CommunityToolkit.UI.Views;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

@@ -1,0 +1,160 @@
+using System;
+using System.Threading;
+using Prism;
+using Prism.Ioc;
+using RalteLix.Services.Interfaces;
+using Xamarin.Essentials;
+using Xamarin.Forms;
+using Xunit;
+
+namespace RalteLix.Tests
+{
+    public class SignInTests
+    {
+        /// <summary>
+        /// A blank page for each tab key of App.APP_INITIALIZATION_URL, so MainPage opens before
+        /// the tab pages are in the build; the app's own registrations, made after the
+        /// platform's, replace them.
+        /// </summary>
+        private sealed class BlankTabs : IPlatformInitializer
+        {
+            public void RegisterTypes(IContainerRegistry containerRegistry)
+            {
+                foreach (var key in new[] { "ProfilePage", "AddGroundsPage", "AddMatchPage", "RankingPage", "FeedPage" })
+                    containerRegistry.RegisterForNavigation<ContentPage>(key);
+            }
+        }
+
+        private static AppSession NewApp() => new AppSession { Platform = new BlankTabs() };
+
+        /// <summary>Reads the screen until it shows the text: work the app runs off the loop (Task.Run) is not waited for by the host.</summary>
+        private static string ScreenShowing(AppSession app, string text)
+        {
+            var screen = app.Host.Screen();
+            for (var i = 0; i < 20 && !screen.Contains(text); i++)
+            {
+                Thread.Sleep(250);
+                screen = app.Host.Screen();
+            }
+            return screen;
+        }
+
+        private static void AssertOnTabs(AppSession app) =>
+            Assert.IsType<RalteLix.Views.MainPage>(app.Host.OnLoop(() => app.Host.App.MainPage));
+
+        private static string OpenEmailCodePage(AppSession app, string email)
+        {
+            app.Start();
+            app.Host.FindAndTap("Login");
+            app.Host.Type("Email address", email);
+            return app.Host.FindAndTap("Next");
+        }
+
+        [Fact]
+        public void LogInByEmailOpensTheTabsAndStaysSignedIn()
+        {
+            using var app = NewApp();
+            app.Register("Ann", "ann@example.com", storeAsSignedIn: false);
+
+            Assert.Contains("LoginConfirmPage", OpenEmailCodePage(app, "ann@example.com"));
+            app.Host.Type("Code", app.Server.LastCodeFor("ann@example.com"));
+            app.Host.FindAndTap("Login");
+            AssertOnTabs(app);
+            Assert.Equal("ann@example.com", app.Resolve<IAuthenticationService>().CurrentUser.EmailAddress);
+
+            app.Restart();
+            AssertOnTabs(app);
+            Assert.Equal("ann@example.com", app.Resolve<IAuthenticationService>().CurrentUser.EmailAddress);
+        }
+
+        [Fact]
+        public void WrongCodeKeepsTheUserOnTheCodePage()
+        {
+            using var app = NewApp();
+            app.Register("Ann", "ann@example.com", storeAsSignedIn: false);
+
+            OpenEmailCodePage(app, "ann@example.com");
+            app.Host.Type("Code", "00000");
+            var screen = app.Host.FindAndTap("Login");
+
+            Assert.Contains("LoginConfirmPage", screen);
+            Assert.Contains("That code was incorrect or has expired", screen);
+            Assert.Null(app.Resolve<IAuthenticationService>().CurrentUser);
+        }
+
+        [Fact]
+        public void MalformedEmailIsTurnedAway()
+        {
+            using var app = NewApp();
+
+            var screen = OpenEmailCodePage(app, "ann.example.com");
+
+            Assert.Contains("LoginByEmailPage", screen);
+            Assert.Contains("Invalid email address", screen);
+        }
+
+        [Fact]
+        public void LogInByPhoneTurnsAwayAnUnknownNumberThenOpensTheTabs()
+        {
+            using var app = NewApp();
+            app.Register("Bob", "bob@example.com", storeAsSignedIn: false, telephone: "+447700900123");
+            app.Start();
+            app.Host.FindAndTap("Login");
+            app.Host.FindAndTap("login with your phone number");
+            ScreenShowing(app, "+44");
+
+            app.Host.Type("Phone number", "07700 900999");
+            Assert.Contains("Phone number not found", app.Host.FindAndTap("Next"));
+
+            app.Host.Type("Phone number", "07700 900123");
+            var screen = app.Host.FindAndTap("Next");
+            Assert.Contains("LoginConfirmPage", screen);
+            Assert.Contains("07700 900123", screen);
+
+            app.Host.Type("Code", app.Server.LastCodeFor("+447700900123"));
+            app.Host.FindAndTap("Login");
+            AssertOnTabs(app);
+            Assert.Equal("bob@example.com", app.Resolve<IAuthenticationService>().CurrentUser.EmailAddress);
+        }
+
+        [Fact]
+        public void RegisterWithAPickedRegionEndsSignedIn()
+        {
+            using var app = NewApp();
+            app.Start();
+            app.Host.FindAndTap("Create account");
+            app.Host.Type("Name", "Cat");
+            app.Host.Type("Email address", "cat@example.com");
+            ScreenShowing(app, "+44");
+            Assert.Contains("RegionSelectionPage", app.Host.FindAndTap("+44"));
+            app.Host.FindAndTap("Ireland");
+
+            Assert.Contains("RegisterByEmailConfirmPage", app.Host.FindAndTap("Create account"));
+            app.Host.Type("Code", app.Server.LastCodeFor("cat@example.com"));
+            Assert.Contains("RegisterSuccessPage", app.Host.FindAndTap("Complete"));
+            app.Host.FindAndTap("Select your team");
+            AssertOnTabs(app);
+
+            var user = app.Resolve<IAuthenticationService>().CurrentUser;
+            Assert.Equal("Cat", user.FullName);
+            Assert.Equal("IE", user.RegionCode);
+        }
+
+        [Fact]
+        public void StaleTokenSignsTheUserOut()
+        {
+            using var app = NewApp();
+            app.Register("Ann", "ann@example.com");
+            Preferences.Set("AuthCode", "stale-token");
+            app.Start();
+            AssertOnTabs(app);
+
+            var auth = app.Resolve<IAuthenticationService>();
+            app.Host.OnLoop(() => { auth.RefreshUser(); });
+
+            Assert.Contains("(IntroPage)", ScreenShowing(app, "(IntroPage)"));
+            Assert.Null(auth.CurrentUser);
+            Assert.Contains("(IntroPage)", app.Restart());
+        }
+    }
+}

@@ -118,6 +118,15 @@ namespace RalteLix
             // Grounds
 
             // Matches
+            containerRegistry.RegisterForNavigation<AddMatchPage, AddMatchViewModel>();
+            containerRegistry.RegisterForNavigation<EditMatchPage, EditMatchViewModel>();
+            containerRegistry.RegisterForNavigation<MatchDetailsPage, MatchDetailsViewModel>();
+            containerRegistry.RegisterForNavigation<MatchesPage, MatchesViewModel>();
+            containerRegistry.RegisterForNavigation<ImagesPage, ImagesViewModel>();
+            containerRegistry.RegisterForNavigation<ImagePage, ImageViewModel>();
+            containerRegistry.RegisterForNavigation<Views.Modals.GroundSelectionPage, ViewModels.Modals.GroundSelectionViewModel>();
+            containerRegistry.RegisterForNavigation<Views.Modals.ClubSelectionPage, ViewModels.Modals.ClubSelectionViewModel>();
+            containerRegistry.RegisterForNavigation<Views.Modals.MatchAddedPage, ViewModels.Modals.MatchAddedViewModel>();
 
             // Reviews
 

@@ -51,6 +51,11 @@ namespace RalteLix.Services
             return await Api.GetApiClient().GroundByClubId(clubId);
         }
 
+        public async Task<IEnumerable<Photo>> GalleryForGround(int groundId)
+        {
+            return await Api.GetApiClient().GalleryForGround(groundId);
+        }
+
         public async Task<IEnumerable<Competition>> Leagues(int regionId)
         {
             return await Api.GetApiClient().CompetitionsByRegion(regionId);

@@ -53,6 +53,11 @@ namespace RalteLix.Services
             return await Api.GetApiClient().DeleteReview(reviewId, Authentication.CurrentUser.Id);
         }
 
+        public async Task<IEnumerable<Photo>> GalleryForReview(Guid reviewId)
+        {
+            return await Api.GetApiClient().GalleryForReview(reviewId);
+        }
+
         public async Task<ItemsSummary<Review>> ReviewsByGround(int groundId, int skip, int take)
         {
             return await Api.GetApiClient().ReviewsByGround(groundId, skip, take);

@@ -89,6 +89,26 @@ namespace RalteLix.Services
             return await Api.GetApiClient().VisitInstancesByGround(groundId, Authentication.CurrentUser.Id, userId);
         }
 
+        public async Task<List<VisitInstance>> VisitsInstances(int userId)
+        {
+            return await Api.GetApiClient().VisitInstances(Authentication.CurrentUser.Id, userId);
+        }
+
+        public async Task<List<VisitInstance>> MatchesBySeason(int userId, int seasonStartYear, bool filterByClub)
+        {
+            return await Api.GetApiClient().MatchesBySeason(userId, seasonStartYear, filterByClub);
+        }
+
+        public async Task<bool> DeleteVisitInstance(Guid visitInstanceId)
+        {
+            return await Api.GetApiClient().DeleteVisitInstance(Authentication.CurrentUser.Id, visitInstanceId);
+        }
+
+        public async Task<IEnumerable<Photo>> GalleryForMatch(Guid matchId)
+        {
+            return await Api.GetApiClient().GalleryForMatch(matchId);
+        }
+
         public async Task<RankedView> RankingView()
         {
             var user = Authentication.CurrentUser;

@@ -1,12 +1,12 @@
 using FFImageLoading.Forms;
 using FFImageLoading.Svg.Forms;
+using RalteLix.Utilities;
 using RalteLix.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 namespace RalteLix.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class AddMatchPage : ContentPage
     {
         public AddMatchPage()
@@ -17,7 +17,11 @@ namespace RalteLix.Views
         {
             // The template is rebuilt here so tiles are created against the current page context
             // before base handling runs.
-            Photos.ItemTemplate = LoadDataTemplate();
+            Photos.ItemTemplate = new PhotoPlaceholderTemplateSelector
+            {
+                AddPhotoTemplate = LoadDataTemplate(),
+                ShowPhotoTemplate = new DataTemplate(new bg { root = this }.LoadDataTemplate)
+            };
             base.OnBindingContextChanged();
         }
 

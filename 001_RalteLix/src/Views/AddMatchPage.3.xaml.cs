@@ -9,6 +9,8 @@ public partial class AddMatchPage : ContentPage
 {
 	private sealed partial class bg
 	{
+		internal AddMatchPage root;
+
 		internal object LoadDataTemplate()
 		{
 			var photo = new SvgCachedImage

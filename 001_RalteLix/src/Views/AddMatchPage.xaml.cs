@@ -9,6 +9,7 @@ namespace RalteLix.Views
     public partial class AddMatchPage : ContentPage
     {
         private StackLayout buttons;
+        protected CollectionView Photos;
 
         /// <summary>
         /// One shared converter instance serves every inverted visibility binding, so "add" buttons
@@ -18,8 +19,10 @@ namespace RalteLix.Views
 
         private void InitializeComponent()
         {
+            Title = "Add match";
+
             var backButton = new ImageButton();
-            backButton.SetBinding(Button.CommandProperty, nameof(AddMatchViewModel.BackClickedCommand));
+            backButton.SetBinding(ImageButton.CommandProperty, nameof(AddMatchViewModel.BackClickedCommand));
             backButton.SetBinding(IsVisibleProperty, nameof(AddMatchViewModel.CanGoBack));
 
             var backSpacer = new BoxView { Color = Color.Transparent };
@@ -31,7 +34,7 @@ namespace RalteLix.Views
                 Children = { backButton, backSpacer }
             };
 
-            var addGroundButton = new Button();
+            var addGroundButton = new Button { Text = "Pick the ground" };
             addGroundButton.SetBinding(Button.CommandProperty, nameof(AddMatchViewModel.PickGroundCommand));
             addGroundButton.SetBinding(IsVisibleProperty, nameof(AddMatchViewModel.HasSelectedGround), converter: invertedBoolConverter);
 
@@ -53,13 +56,13 @@ namespace RalteLix.Views
             selectedGround.SetBinding(IsVisibleProperty, nameof(AddMatchViewModel.HasSelectedGround));
             selectedGround.GestureRecognizers.Add(groundTap);
 
-            var homeClub = CreateClubSelector(nameof(AddMatchViewModel.HasSelectedHomeClub), nameof(AddMatchViewModel.SelectedHomeClub));
-            var visitingClub = CreateClubSelector(nameof(AddMatchViewModel.HasSelectedVisitingClub), nameof(AddMatchViewModel.SelectedVisitingClub));
+            var homeClub = CreateClubSelector(nameof(AddMatchViewModel.HasSelectedHomeClub), nameof(AddMatchViewModel.SelectedHomeClub), "HomeClub", "Pick the home team");
+            var visitingClub = CreateClubSelector(nameof(AddMatchViewModel.HasSelectedVisitingClub), nameof(AddMatchViewModel.SelectedVisitingClub), "VisitingClub", "Pick the away team");
 
-            var homeGoals = new Entry { Keyboard = Keyboard.Numeric };
+            var homeGoals = new Entry { Keyboard = Keyboard.Numeric, Placeholder = "Home goals" };
             homeGoals.SetBinding(Entry.TextProperty, nameof(AddMatchViewModel.StringHomeGoals), BindingMode.TwoWay);
 
-            var visitorGoals = new Entry { Keyboard = Keyboard.Numeric };
+            var visitorGoals = new Entry { Keyboard = Keyboard.Numeric, Placeholder = "Away goals" };
             visitorGoals.SetBinding(Entry.TextProperty, nameof(AddMatchViewModel.StringVisitorGoals), BindingMode.TwoWay);
 
             var score = new StackLayout
@@ -72,7 +75,7 @@ namespace RalteLix.Views
             var datePicker = new DatePicker();
             datePicker.SetBinding(DatePicker.DateProperty, nameof(AddMatchViewModel.Date), BindingMode.TwoWay);
 
-            var notes = new Editor { AutoSize = EditorAutoSizeOption.TextChanges };
+            var notes = new Editor { AutoSize = EditorAutoSizeOption.TextChanges, Placeholder = "Notes" };
             notes.SetBinding(InputView.MaxLengthProperty, nameof(AddMatchViewModel.MaximumCharacters));
             notes.SetBinding(Editor.TextProperty, nameof(AddMatchViewModel.Notes), BindingMode.TwoWay);
 
@@ -112,6 +115,13 @@ namespace RalteLix.Views
                 Children = { leagueButton, cupButton, friendlyButton }
             };
 
+            Photos = new CollectionView { ItemsLayout = new GridItemsLayout(2, ItemsLayoutOrientation.Vertical) };
+            Photos.SetBinding(ItemsView.ItemsSourceProperty, nameof(AddMatchViewModel.Photos));
+
+            var saveButton = new Button { Text = "Save match" };
+            saveButton.SetBinding(Button.CommandProperty, nameof(AddMatchViewModel.SaveClickedCommand));
+            saveButton.SetBinding(IsVisibleProperty, nameof(AddMatchViewModel.CanSave));
+
             Content = new ScrollView
             {
                 Content = new StackLayout
@@ -127,7 +137,9 @@ namespace RalteLix.Views
                         datePicker,
                         notes,
                         characterCounter,
-                        buttons
+                        buttons,
+                        Photos,
+                        saveButton
                     }
                 }
             };
@@ -135,17 +147,17 @@ namespace RalteLix.Views
 
         /// <summary>
         /// Builds the add-or-show pair for one club; both paths come from AddMatchViewModel, so the
-        /// home and visiting selectors differ only by the properties they read.
+        /// home and visiting selectors differ only by the properties they read and the key the pick
+        /// comes back under.
         /// </summary>
-        private View CreateClubSelector(string hasSelectedClubPath, string selectedClubPath)
+        private View CreateClubSelector(string hasSelectedClubPath, string selectedClubPath, string returnValueKey, string pickText)
         {
-            var addClubButton = new Button();
-            // Home and visiting selectors bind the same PickClubCommand with no parameter, so the
-            // command itself cannot tell which side was tapped.
+            var addClubButton = new Button { Text = pickText, CommandParameter = returnValueKey };
+            // The parameter names the side, the key under which the pick comes back.
             addClubButton.SetBinding(Button.CommandProperty, nameof(AddMatchViewModel.PickClubCommand));
             addClubButton.SetBinding(IsVisibleProperty, hasSelectedClubPath, converter: invertedBoolConverter);
 
-            var clubTap = new TapGestureRecognizer();
+            var clubTap = new TapGestureRecognizer { CommandParameter = returnValueKey };
             clubTap.SetBinding(TapGestureRecognizer.CommandProperty, nameof(AddMatchViewModel.PickClubCommand));
 
             var badge = new Image { HeightRequest = 40, WidthRequest = 40 };
@@ -156,7 +168,7 @@ namespace RalteLix.Views
             var clubName = new Label { VerticalOptions = LayoutOptions.Center };
             clubName.SetBinding(Label.TextProperty, selectedClubPath + ".Name");
 
-            var changeClubButton = new ImageButton();
+            var changeClubButton = new ImageButton { CommandParameter = returnValueKey };
             changeClubButton.SetBinding(ImageButton.CommandProperty, nameof(AddMatchViewModel.PickClubCommand));
 
             var selectedClub = new StackLayout

@@ -1,14 +1,30 @@
 using FFImageLoading.Forms;
 using FFImageLoading.Svg.Forms;
 using FFImageLoading.Transformations;
+using RalteLix.Utilities;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 namespace RalteLix.Views
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
-    public partial class EditMatchPage : ContentPage
+    public partial class EditMatchPage : AddMatchPage
     {
+        /// <summary>
+        /// The form is AddMatchPage's, as both view models share BaseEditableMatchViewModel; the
+        /// add-photo tile is this page's own.
+        /// </summary>
+        public EditMatchPage()
+        {
+            Title = "Edit match";
+        }
+
+        protected override void OnBindingContextChanged()
+        {
+            base.OnBindingContextChanged();
+            ((PhotoPlaceholderTemplateSelector)Photos.ItemTemplate).AddPhotoTemplate = CreateAddImageTemplate();
+        }
+
         /// <summary>
         /// Builds the tile a FlexLayout shows for adding a photo: a round icon in a light frame
         /// that runs SelectImageCommand when tapped.

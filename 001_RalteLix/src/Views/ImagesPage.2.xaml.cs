@@ -2,18 +2,14 @@ using Xamarin.Forms;
 using RalteLix.Utilities;
 using RalteLix.ViewModels;
 using Syncfusion.XForms.Buttons;
+using Xamarin.Forms.PlatformConfiguration;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
+using Application = Xamarin.Forms.Application;
 
 namespace RalteLix.Views
 {
     public partial class ImagesPage : ContentPage
     {
-        public ImagesPage()
-        {
-            InitializeComponent();
-            On<iOS>().SetUseSafeArea(true);
-        }
-
         protected override void OnAppearing()
         {
             // Only forwards the call when the binding context is an ImagesViewModel, so any other
@@ -30,10 +26,10 @@ namespace RalteLix.Views
 
             Resources.Add("RowHeight", new GridLength(100));
 
-            var fullWidthHorizontal = new DataTemplate(CreateFullWidthHorizontalCell);
+            var fullWidthHorizontal = CreateHorizontalPhotoTemplate();
             Resources.Add("FullWidthHorizontal", fullWidthHorizontal);
 
-            var doubleVertical = new DataTemplate(CreateDoubleVerticalCell);
+            var doubleVertical = CreateImagePairTemplate();
             Resources.Add("DoubleVertical", doubleVertical);
 
             var singleVertical = new DataTemplate(CreateSingleVerticalCell);

@@ -6,7 +6,6 @@ using Xamarin.Forms.Xaml;
 
 namespace RalteLix.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ImagesPage : ContentPage
     {
         private DataTemplate CreateImagePairTemplate()

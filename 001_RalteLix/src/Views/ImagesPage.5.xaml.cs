@@ -8,19 +8,13 @@ using Xamarin.Essentials;
 
 namespace RalteLix.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ImagesPage : ContentPage
     {
-        public ImagesPage()
-        {
-            InitializeComponent ();
-        }
-
         /// <summary>
         /// Builds one two-column tile in code; its bindings expect an item with a LeftVertical
         /// member.
         /// </summary>
-        object LoadDataTemplate()
+        object CreateSingleVerticalCell()
         {
             var grid = new global::Xamarin.Forms.Grid {RowSpacing=10, ColumnSpacing=10, Padding=new global::Xamarin.Forms.Thickness(left: 0, top: 0, right: 0, bottom: 10), BackgroundColor=global::Xamarin.Forms.Color.White};
             grid.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Star });
@@ -65,16 +59,6 @@ namespace RalteLix.Views
             BelongingTag.SetBinding(global::RalteLix.Controls.OwnerTagView.ClickedCommandProperty, new global::Xamarin.Forms.Binding("CreatedBy.UserClickedCommand"));
             grid.Children.Add(BelongingTag);
             return grid;
-        }
-
-        GridLength FindRowHeight()
-        {
-            if (Resources.TryGetValue("RowHeight", out var value))
-                return (GridLength)value;
-            // Falls back to the application-wide "RowHeight" resource when the page does not
-            // define one; the indexer throws if neither has it, and the cast throws if the
-            // resource is not a GridLength.
-            return (GridLength)Application.Current.Resources["RowHeight"];
         }
     }
 }

@@ -9,10 +9,9 @@ using Xamarin.Forms.Xaml;
 
 namespace RalteLix.Views
 {
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class ImagesPage : ContentPage
 	{
-		private object LoadImageGroupTemplate()
+		private object CreateLeftHandSingleVerticalCell()
 		{
 			var grid = new Grid
 			{
@@ -62,16 +61,6 @@ namespace RalteLix.Views
 			grid.Children.Add(rightBottomOwner);
 
 			return grid;
-		}
-
-		private GridLength FindRowHeight()
-		{
-			// Page resources take precedence over application resources. If neither defines
-			// RowHeight, the indexer throws, and the cast needs a GridLength value.
-			if (Resources != null && Resources.TryGetValue("RowHeight", out var value))
-				return (GridLength)value;
-
-			return (GridLength)Application.Current.Resources["RowHeight"];
 		}
 
 		private static CachedImage CreateTileImage(string sourcePath)

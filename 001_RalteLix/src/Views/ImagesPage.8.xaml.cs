@@ -7,11 +7,9 @@ using RalteLix.Controls;
 using RalteLix.Utilities;
 using FFImageLoading.Forms;
 using FFImageLoading.Transformations;
-using System.Drawing.Drawing2D;
 
 namespace RalteLix.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ImagesPage : ContentPage
     {
         /// <summary>
@@ -19,7 +17,7 @@ namespace RalteLix.Views
         /// own view tree. The row item must expose RightVertical, LeftTopHorizontal and
         /// LeftBottomHorizontal.
         /// </summary>
-        private object LoadDataTemplate()
+        private object CreateLeftHandDoubleHorizontalCell()
         {
                     var grid = new Grid
                     {

@@ -1,6 +1,5 @@
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using Syncfusion.SfImageEditor.XForms;
 
 namespace RalteLix.Views
 {

@@ -6,11 +6,6 @@ namespace RalteLix.Views
 {
     public partial class MatchDetailsPage : ContentPage
     {
-        /// <summary>
-        /// Holds the popup that shows the match options.
-        /// </summary>
-        private Syncfusion.XForms.PopupLayout.SfPopupLayout popupLayout;
-
         private DataTemplate CreateMatchOptionsTemplate()
         {
             // The factory runs each time the template is inflated, so every popup instance gets

@@ -9,6 +9,7 @@ namespace RalteLix.Views
         public MatchDetailsPage()
         {
             InitializeComponent();
+            popupLayout.PopupView.ContentTemplate = CreateMatchOptionsTemplate();
             // Hides the bar only when this page is hosted inside a NavigationPage.
             NavigationPage.SetHasNavigationBar(this, false);
         }

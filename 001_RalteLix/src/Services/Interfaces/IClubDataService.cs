@@ -15,6 +15,8 @@ namespace RalteLix.Services.Interfaces
 
         Task<Ground> CurrentGround(int clubId);
 
+        Task<IEnumerable<Photo>> GalleryForGround(int groundId);
+
         Task<IEnumerable<Competition>> Leagues(int regionId);
 
         Task<IEnumerable<Club>> Clubs(int competitionId);

@@ -1,5 +1,6 @@
 using RalteLix.Common.Models.Tx;
 using System;
+using System.Collections.Generic;
 using System.Threading.Tasks;
 
 namespace RalteLix.Services.Interfaces
@@ -15,6 +16,8 @@ namespace RalteLix.Services.Interfaces
         Task<Review> Review(Guid reviewId);
 
         Task<bool> Delete(Guid reviewId);
+
+        Task<IEnumerable<Photo>> GalleryForReview(Guid reviewId);
 
         Task<ItemsSummary<Review>> ReviewsByGround(int groundId, int skip, int take);
 

@@ -23,6 +23,14 @@ namespace RalteLix.Services.Interfaces
 
         Task<List<VisitInstance>> VisitsInstancesByGround(int userId, int groundId);
 
+        Task<List<VisitInstance>> VisitsInstances(int userId);
+
+        Task<List<VisitInstance>> MatchesBySeason(int userId, int seasonStartYear, bool filterByClub);
+
+        Task<bool> DeleteVisitInstance(Guid visitInstanceId);
+
+        Task<IEnumerable<Photo>> GalleryForMatch(Guid matchId);
+
         Task<RankedView> RankingView();
 
         /// <summary>

@@ -1,5 +1,4 @@
 using RalteLix.Utilities;
-using Xamarin.CommunityToolkit.UI.Views;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

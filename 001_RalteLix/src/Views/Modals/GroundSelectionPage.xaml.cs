@@ -1,6 +1,5 @@
 using RalteLix.Utilities;
 using RalteLix.ViewModels.Modals;
-using RalteLix.Views.Tabs;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

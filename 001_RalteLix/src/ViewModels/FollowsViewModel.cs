@@ -99,7 +99,6 @@ namespace RalteLix.ViewModels
 
         private async Task LoadFollowers()
         {
-            IsLoadingFollowers = true;
             Followers.Clear();
             _moreFollowers = await AddPage(Followers, FollowsSvc.Followers(_userId, 0, PageSize));
             RaisePropertyChanged(nameof(HasFollowers));
@@ -120,7 +119,6 @@ namespace RalteLix.ViewModels
 
         private async Task LoadFollowing()
         {
-            IsLoadingFollowing = true;
             Following.Clear();
             _moreFollowing = await AddPage(Following, FollowsSvc.Following(_userId, 0, PageSize));
             RaisePropertyChanged(nameof(HasFollowing));

@@ -19,6 +19,8 @@ namespace RalteLix.ViewModels.Partials
 
         public bool ShowFollowButton { get => IsActiveUser; }
 
+        public bool ShowUnFollowButton { get => !ShowFollowButton; }
+
         public bool IsActiveUser { get; set; }
 
         public string TelephoneNumber

@@ -32,8 +32,10 @@ namespace RalteLix.Server
             Map("Ranking/enhancedfollows", r =>
             {
                 var me = r.I("userSourceId");
-                return _follows.Where(f => f.Source == me).Select(f => UserOrNull(f.Target)).Where(u => u != null)
-                    .Select(u => FriendOut(u, me)).OrderByDescending(f => f.TotalGrounds).ThenBy(f => f.FullName).ToList();
+                var people = _follows.Where(f => f.Source == me).Select(f => UserOrNull(f.Target)).Where(u => u != null).ToList();
+                // The user ranks among the people they follow (the app highlights their own row).
+                if (people.Count > 0) people.Add(UserById(me));
+                return people.Select(u => FriendOut(u, me)).OrderByDescending(f => f.TotalGrounds).ThenBy(f => f.FullName).ToList();
             });
 
             // ---- contacts ----

@@ -118,7 +118,7 @@ namespace RalteLix.Tests
             app.Start();
 
             var screen = Open(app, "/RankingPage");
-            Assert.Contains("Fan 03", screen);
+            Assert.True(screen.IndexOf("Fan 03") < screen.IndexOf("Ann Lee"), screen);
             Assert.DoesNotContain("Fan 10", screen);
 
             screen = app.Host.FindAndTap("tab: My team");

@@ -57,11 +57,11 @@ namespace RalteLix.Tests
             Assert.DoesNotContain("Bob Hart", screen);
             Assert.Contains("Cat Moss", screen);
 
-            screen = app.Host.FindAndTap("tab: Followers");
+            app.Host.FindAndTap("tab: Followers");
             screen = app.Host.FindAndTap("Bob Hart");
             // The profile page belongs to the profile feature; once it is in the build the row opens it.
             if (typeof(App).Assembly.GetType("RalteLix.Views.ProfilePage") != null)
-                Assert.Contains("ProfilePage", screen);
+                Assert.Contains(screen.Split('\n'), l => l.StartsWith("==") && l.Contains("(ProfilePage)"));
         }
 
         [Fact]

@@ -553,6 +553,8 @@ namespace RalteLix.StandIn.Host
         public Action OwnTap(object node)
         {
             if (node is ItemNode item) return item.Select;
+            // An input-transparent element lets the finger through to what lies under it.
+            if (node is VisualElement see && see.InputTransparent) return null;
             if (node is VisualElement ve && !ve.IsEnabled) return Nothing;
             switch (node)
             {

@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.Threading;
 using MarcTron.Plugin.Controls;
+using RalteLix.Common.Models.Tx;
 using RalteLix.Services.Interfaces;
 using Xamarin.Essentials.Testing;
 using Xunit;
@@ -185,6 +186,27 @@ namespace RalteLix.Tests
             app.Host.FindAndTap("01904 555 030");
             Assert.Contains(DeviceActions.Entries, e => e.Contains("maps?q=Riverside Lane, York YO30 7DG"));
             Assert.Contains(DeviceActions.Entries, e => e.Contains("01904 555 030"));
+        }
+
+        [Fact]
+        public void GroundPage_ListsItsReviews_AndDeletesOwnFromTheOptions()
+        {
+            using var app = new AppSession();
+            OpenGrounds(app);
+            var me = app.Resolve<IAuthenticationService>().CurrentUser;
+            app.Resolve<IReviewsService>().AddReview(new Review { Title = "Great terrace", Content = "Loud", GroundId = 3, CreatedById = me.Id, Rating = 4 }).Wait();
+            app.Host.FindAndTap("Search");
+            Search(app, "york");
+
+            var screen = app.Host.FindAndTap("Riverside Lane");
+            Assert.Contains("Great terrace", screen);
+            Assert.Contains("[View all reviews (1)]", screen);
+
+            app.Host.FindAndTap("...");
+            app.Host.FindAndTap("Delete review");
+            screen = app.Host.FindAndTap("Delete");
+            Assert.DoesNotContain("Great terrace", screen);
+            Assert.Contains("No reviews yet", screen);
         }
 
         private static void TapBox(AppSession app, string label)

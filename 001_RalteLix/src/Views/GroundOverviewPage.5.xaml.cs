@@ -1,5 +1,11 @@
+using RalteLix.ViewModels;
+using RalteLix.ViewModels.Partials;
+using Syncfusion.DataSource.Extensions;
+using Syncfusion.ListView.XForms;
 using Syncfusion.XForms.Buttons;
+using Xamarin.Essentials;
 using Xamarin.Forms;
+using System.Resources;
 
 namespace RalteLix.Views
 {

@@ -347,6 +347,18 @@ namespace RalteLix.StandIn.Host
                 return;
             }
 
+            // A chart (Series of GetPoints()): its title, then one line per point of each series.
+            if (Prop(node, "Series") is IEnumerable chartSeries && !(chartSeries is string))
+            {
+                var chartTitle = Prop(node, "Title");
+                Add("chart: " + Clean(chartTitle == null ? null : Prop(chartTitle, "Text") as string), node);
+                foreach (var series in chartSeries.Cast<object>().ToList())
+                    if (series.GetType().GetMethod("GetPoints")?.Invoke(series, null) is IEnumerable points)
+                        foreach (var point in points.Cast<ValueTuple<object, double>>().ToList())
+                            Add($"  {point.Item1}: {point.Item2.ToString(CultureInfo.InvariantCulture)}", node);
+                return;
+            }
+
             // A popup inside the page (IsOpen + PopupView): shown on top of the page, see WalkPage.
             if (Prop(node, "IsOpen") is bool open && open && Prop(node, "PopupView") is BindableObject popupView) openPopups.Add(popupView);
 

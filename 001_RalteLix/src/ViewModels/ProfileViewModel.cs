@@ -987,6 +987,8 @@ namespace RalteLix.ViewModels
                                     return pin;
                                 });
 
+                                // A reload replaces the map rather than adding a second one.
+                                View.MapContainer.Children.Clear();
                                 View.MapContainer.Children.Add(m);
                             }
 

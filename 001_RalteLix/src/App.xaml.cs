@@ -122,6 +122,11 @@ namespace RalteLix
             // Reviews
 
             // Feed
+            containerRegistry.RegisterForNavigation<FeedPage, FeedViewModel>();
+            containerRegistry.RegisterForNavigation<CommentPage, CommentViewModel>();
+            containerRegistry.RegisterForNavigation<LikesPage, LikesViewModel>();
+            containerRegistry.RegisterForNavigation<NotificationsPage, NotificationsViewModel>();
+            containerRegistry.RegisterForNavigation<StatusUpdatePage, StatusUpdateViewModel>();
 
             // Friends and ranking
 

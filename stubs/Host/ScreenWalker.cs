@@ -453,7 +453,7 @@ namespace RalteLix.StandIn.Host
         private void WalkItemsView(ItemsView iv)
         {
             var structured = iv as StructuredItemsView;
-            if (structured != null) WalkHeader(iv, structured.Header);
+            if (structured != null) WalkHeader(iv, structured.HeaderTemplate != null && structured.Header != null ? ItemView(iv, structured.Header, structured.HeaderTemplate) : structured.Header);
             var items = iv.ItemsSource?.Cast<object>().ToList() ?? new List<object>();
             var grouped = iv is GroupableItemsView g && g.IsGrouped;
             if (items.Count == 0)

@@ -131,7 +131,7 @@ namespace RalteLix.Server
                     return new Notification
                     {
                         Id = n.Id, ActivityId = n.ActivityId, UserId = n.ActorId, UserName = actor?.FullName, UserAvatarId = actor?.AvatarId,
-                        ActivityType = n.ActivityType, TargetId = n.TargetId, Content = n.Content, Seen = n.Seen, Read = n.Read, Verb = n.Verb, Date = n.Date,
+                        ActivityType = n.ActivityType, TargetId = n.TargetId, Content = Describe(n, actor), Seen = n.Seen, Read = n.Read, Verb = n.Verb, Date = n.Date,
                     };
                 }).ToList();
                 foreach (var n in mine) n.Seen = true;
@@ -160,6 +160,16 @@ namespace RalteLix.Server
             _likes.RemoveAll(l => l.ThingId == targetId);
             _comments.RemoveAll(c => c.ThingId == targetId);
             _notifications.RemoveAll(n => n.TargetId == targetId && targetId != Guid.Empty);
+        }
+
+        /// <summary>What a notification says: who did what to which of the owner's things.</summary>
+        private static string Describe(SNotification n, SUser actor)
+        {
+            var who = $"<b>{actor?.FullName}</b>";
+            var thing = n.ActivityType == ActivityType.StatusUpdate ? "status update" : n.ActivityType.ToLowerInvariant();
+            if (n.Verb == ReactionType.Liked) return $"{who} liked your {thing}";
+            if (n.Verb == ReactionType.Commented) return $"{who} commented on your {thing}: {n.Content}";
+            return $"{who} started following you";
         }
 
         private SActivity ActivityFor(Guid thingId) => _activities.FirstOrDefault(a => a.TargetId == thingId);

@@ -306,7 +306,7 @@ namespace RalteLix.ViewModels
         }
         private async Task<bool> LoadNotifications()
         {
-            return await FeedSvc.HasNotifications();
+            return HasNotifications = await FeedSvc.HasNotifications();
         }
 
         #region PrismBaseViewModel

@@ -1,4 +1,3 @@
-using RalteLix.Services.Navigation;
 using RalteLix.ViewModels;
 using RalteLix.Utilities;
 using Syncfusion.XForms.Buttons;
@@ -7,7 +6,6 @@ using Xamarin.Forms.Xaml;
 
 namespace RalteLix.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class CommentPage : ContentPage, IHasCollectionView
     {
         public CommentPage()

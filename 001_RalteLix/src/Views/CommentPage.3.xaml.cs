@@ -1,4 +1,3 @@
-using System;
 using RalteLix.Utilities;
 using RalteLix.ViewModels;
 using RalteLix.ViewModels.Partials;
@@ -8,33 +7,8 @@ using Xamarin.Forms.Xaml;
 
 namespace RalteLix.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class CommentPage : ContentPage, IHasCollectionView
     {
-        public CommentPage()
-        {
-            // Register Xamarin.Forms controls from Nuget packages before loading the UI.
-            FFImageLoading.Svg.Forms.SvgCachedImage.Init();
-            // Both the SVG and bitmap cached images are initialised, because the template uses
-            // SvgCachedImage while binding CachedImage properties.
-            FFImageLoading.Forms.CachedImage.Init();
-
-            // Must run after the Init calls above, since loading the XAML may create these
-            // controls.
-            InitializeComponent();
-        }
-
-        /// <summary>
-        /// Exposes the CollectionView type through IHasCollectionView.
-        /// </summary>
-        public Type CollectionViewType => typeof(CollectionView);
-
-        /// <summary>
-        /// Tapping any comment clears the view model's Category.
-        /// </summary>
-        private void Comments_OnItemTapped(object arg1, ItemTappedEventArgs arg2)
-            => ((CommentPageViewModel) BindingContext).Category = null;
-
         /// <summary>
         /// Builds the per-comment row in code. It returns object so it can serve as a DataTemplate
         /// factory, and each call creates a new view tree because views cannot be shared between

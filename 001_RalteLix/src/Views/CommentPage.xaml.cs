@@ -1,6 +1,5 @@
 namespace RalteLix.Views
 {
-    using System.Collections.Generic;
     using RalteLix.Converters;
     using RalteLix.Utilities;
     using RalteLix.ViewModels;
@@ -15,15 +14,10 @@ namespace RalteLix.Views
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class CommentPage : ContentPage, IHasCollectionView
     {
-        /// <summary>
-        /// This constructor is used to create a comment page
-        /// </summary>
-        /// <param name="commentsCount">Expected number of comments (for Shimmer)</param>
-        /// <param name="menu">Extra options (it shows delete comment and edition)</param>
-        public CommentPage(int commentsCount = 3, List<PopupMenuItem> menu = null)
-        {
-            this.InitializeComponent();
-        }
+        private SfPopupLayout popupLayout;
+        private CollectionView collection;
+
+        public CollectionView CollectionView => collection;
 
         /// <summary>
         /// Resources are added before any element that looks them up by key.
@@ -113,7 +107,7 @@ namespace RalteLix.Views
                 ShowHeader = false,
                 ShowFooter = false,
                 IsEnabled = true,
-                ContentTemplate = new DataTemplate(this.LoadPopupMenuTemplate),
+                ContentTemplate = CreateCommentOptionsTemplate(),
             };
 
             var commentList = new CollectionView
@@ -123,7 +117,7 @@ namespace RalteLix.Views
             };
             commentList.SetBinding(ItemsView.ItemsSourceProperty, new Binding("Comments"));
             commentList.Header = new Grid { HeightRequest = 15 };
-            commentList.ItemTemplate = new DataTemplate(this.LoadCommentTemplate);
+            commentList.ItemTemplate = new DataTemplate(this.LoadDataTemplate);
 
             var emptyContent = new StackLayout
             {

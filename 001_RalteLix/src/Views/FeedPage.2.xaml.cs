@@ -8,8 +8,6 @@ using Xamarin.Forms.Xaml;
 
 namespace RalteLix.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
-    [XamlFilePath("Views/FeedPage.xaml")]
     public partial class FeedPage : ContentPage, IHasCollectionView
     {
         private void BuildFeedLayout()
@@ -23,16 +21,15 @@ namespace RalteLix.Views
                 view.GestureRecognizers.Add(tap);
             }
 
-            var notificationsIcon = new Image();
+            var notificationsIcon = new Image { Source = "notifications.png" };
             AddNotificationsTap(notificationsIcon);
 
-            var notificationsBadgeLabel = new Label();
+            var notificationsBadgeLabel = new Label { Text = "New" };
             AddNotificationsTap(notificationsBadgeLabel);
 
             var notificationsBadge = new Frame { Content = notificationsBadgeLabel };
-            // The badge shows only while the notifications loader's result is true; a null or
-            // false result hides it.
-            notificationsBadge.SetBinding(IsVisibleProperty, "NotificationsLoader.Result");
+            // The badge shows while there are unseen notifications; viewing them clears it.
+            notificationsBadge.SetBinding(IsVisibleProperty, nameof(FeedViewModel.HasNotifications));
             AddNotificationsTap(notificationsBadge);
 
             var notificationsGrid = new Grid();
@@ -43,7 +40,7 @@ namespace RalteLix.Views
             var notificationsLoader = new TaskLoaderView { Content = notificationsGrid };
             notificationsLoader.SetBinding(TaskLoaderView.TaskLoaderNotifierProperty, nameof(FeedViewModel.NotificationsLoader));
 
-            var addFriendsButton = new Button();
+            var addFriendsButton = new Button { Text = "Add friends" };
             addFriendsButton.SetBinding(Button.CommandProperty, nameof(FeedViewModel.AddFriendsCommand));
 
             var topBar = new StackLayout { Orientation = StackOrientation.Horizontal };
@@ -63,10 +60,10 @@ namespace RalteLix.Views
             collection.SetBinding(StructuredItemsView.HeaderProperty, ".");
             collection.HeaderTemplate = new DataTemplate(() =>
             {
-                var headerAddFriendsButton = new Button();
+                var headerAddFriendsButton = new Button { Text = "Add friends" };
                 headerAddFriendsButton.SetBinding(Button.CommandProperty, nameof(FeedViewModel.AddFriendsCommand));
 
-                var postUpdateButton = new Button();
+                var postUpdateButton = new Button { Text = "Post an update" };
                 postUpdateButton.SetBinding(IsVisibleProperty, nameof(FeedViewModel.ShowPostUpdate));
                 postUpdateButton.SetBinding(Button.CommandProperty, nameof(FeedViewModel.AddStatusUpdateCommand));
 

@@ -278,10 +278,8 @@ namespace RalteLix.Views
 					foreach (object parent in parentValues)
 					{
 						// Resources are searched through parentValues in order, so the first
-						// provider that already holds the key wins and later ones are never read.
-						// A provider whose resources are not yet created is skipped, which avoids
-						// forcing its dictionary into being.
-						if (parent is IResourcesProvider provider && provider.IsResourcesCreated && provider.Resources.TryGetValue(key, out object value))
+						// element that holds the key wins and later ones are never read.
+						if (parent is VisualElement element && element.Resources.TryGetValue(key, out object value))
 						{
 							return value;
 						}

@@ -5,7 +5,6 @@ using Xamarin.Forms.Xaml;
 
 namespace RalteLix.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class FeedPage : ContentPage, IHasCollectionView
     {
         static string CellXaml =

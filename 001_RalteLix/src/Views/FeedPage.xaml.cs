@@ -1,4 +1,3 @@
-using Syncfusion.XForms.PopupLayout;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using RalteLix.Utilities;
@@ -22,9 +21,28 @@ namespace RalteLix.Views
         public FeedPage()
         {
             InitializeComponent();
+            BuildFeedLayout();
+
+            // Each feed item shows through the template of its type: the pieces build them in
+            // code (StatusUpdate from CellXaml), the XAML holds the Match and Donate ones.
+            var page = new object[] { this };
+            collection.ItemTemplate = new FeedItemTemplateSelector
+            {
+                StatusUpdateTemplate = new DataTemplate(() => new ContentView().LoadFromXaml(CellXaml)),
+                VisitedTemplate = new DataTemplate(new bt { parentValues = page }.LoadDataTemplate),
+                JoinedTemplate = new DataTemplate(new br { parentValues = page }.LoadDataTemplate),
+                MatchTemplate = (DataTemplate)Resources["MatchItemTemplate"],
+                AdvertTemplate = new DataTemplate(() => LoadDataTemplate),
+                DonateTemplate = (DataTemplate)Resources["AdvertItemTemplate"],
+                FeedbackTemplate = new DataTemplate(new FeedbackTemplate().LoadDataTemplate)
+            };
 
             NavigationPage.SetHasNavigationBar(this, false);
         }
+
+        // The elements whose resources the code-built templates look up first.
+        private sealed partial class br { internal object[] parentValues; }
+        private sealed partial class bt { internal object[] parentValues; }
 
         #endregion
 

@@ -1,0 +1,16 @@
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace RalteLix.Views
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class LikesPage : ContentPage
+    {
+        public LikesPage()
+        {
+            InitializeComponent();
+            // The page draws its own toolbar grid, so the platform navigation bar is hidden.
+            NavigationPage.SetHasNavigationBar(this, false);
+        }
+    }
+}

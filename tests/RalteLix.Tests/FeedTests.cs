@@ -144,7 +144,9 @@ namespace RalteLix.Tests
             app.Host.Type("Add a comment", "Count me in");
             Assert.Contains("Count me in", app.Host.FindAndTap("icon:f00c"));
             Assert.Equal(2, Wait(feed.ActivityComments("StatusUpdate", post.Id)).Count());
+            Assert.Contains("2 comments", app.Host.Back());
 
+            app.Host.FindAndTap("2 comments");
             Assert.Contains("Delete comment", app.Host.FindAndTap("icon:f142"));
             app.Host.FindAndTap("Delete comment");
             Assert.DoesNotContain("Count me in", app.Host.FindAndTap("Delete"));

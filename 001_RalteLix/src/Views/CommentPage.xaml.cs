@@ -107,7 +107,6 @@ namespace RalteLix.Views
                 ShowHeader = false,
                 ShowFooter = false,
                 IsEnabled = true,
-                ContentTemplate = CreateCommentOptionsTemplate(),
             };
 
             var commentList = new CollectionView

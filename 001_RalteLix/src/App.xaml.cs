@@ -153,6 +153,11 @@ namespace RalteLix
             containerRegistry.RegisterForNavigation<ReviewsPage, ReviewsViewModel>();
 
             // Feed
+            containerRegistry.RegisterForNavigation<FeedPage, FeedViewModel>();
+            containerRegistry.RegisterForNavigation<CommentPage, CommentViewModel>();
+            containerRegistry.RegisterForNavigation<LikesPage, LikesViewModel>();
+            containerRegistry.RegisterForNavigation<NotificationsPage, NotificationsViewModel>();
+            containerRegistry.RegisterForNavigation<StatusUpdatePage, StatusUpdateViewModel>();
 
             // Friends and ranking
             containerRegistry.RegisterForNavigation<RankingPage, RankingViewModel>();

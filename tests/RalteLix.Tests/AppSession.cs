@@ -22,8 +22,6 @@ namespace RalteLix.Tests
         public StandInServerHandle Server { get; }
         public HostSession Host { get; private set; }
         public string DataDir { get; }
-        /// <summary>What the platform head registers before the app does (Android's MainActivity passes one).</summary>
-        public Prism.IPlatformInitializer Platform { get; set; }
 
         public AppSession(StandInServerHandle server = null, string dataDir = null)
         {
@@ -36,7 +34,7 @@ namespace RalteLix.Tests
         /// <summary>Starts the app and returns its first screen.</summary>
         public string Start()
         {
-            Host = new HostSession(() => new App(Platform));
+            Host = new HostSession(() => new App(null));
             return Host.Start();
         }
 

@@ -3,7 +3,6 @@ using System.IO;
 using System.Linq;
 using System.Net.Http;
 using System.Threading;
-using Prism.Ioc;
 using RalteLix.Common.Communication;
 using RalteLix.Common.Models.Tx;
 using RalteLix.Services.Interfaces;
@@ -30,13 +29,7 @@ namespace RalteLix.Tests
             return app.Host.Screen();
         }
 
-        /// <summary>Stands in for the sign-in feature's LogoutPage, so the test sees the key the app asks for.</summary>
-        internal class LogoutProbePage : ContentPage { }
-
         private class NoSession : ISessionManager { public string AuthToken { get; set; } }
-
-        internal static void ProbeLogoutPage(AppSession app) =>
-            app.Resolve<IContainerRegistry>().RegisterForNavigation<LogoutProbePage>("LogoutPage");
 
         /// <summary>Types into the team search and waits out the page's stopped-typing delay for the results.</summary>
         private static void SearchTeam(AppSession app, string text)
@@ -189,24 +182,25 @@ namespace RalteLix.Tests
         {
             using var app = new AppSession();
             OpenSettings(app);
-            ProbeLogoutPage(app);
             app.Host.FindAndTap("Delete account");
             app.Host.Type("editor", "Too busy");
             app.Host.FindAndTap("Send feedback");
-            var screen = app.Host.FindAndTap("Permanently delete my account");
-            Assert.Contains("(LogoutProbePage)", screen);
+            app.Host.FindAndTap("Permanently delete my account");
+            Assert.Contains("(IntroPage)", app.Host.Screen());
+            Assert.Null(app.Resolve<IAuthenticationService>().CurrentUser);
 
             var client = new ApiClient(app.Server.BaseUrl, null, null, null, null, new NoSession(), null);
             Assert.Equal(AuthErrorReason.IncorrectEmail, client.LoginByEmail(Email).Result.Error);
         }
 
         [Fact]
-        public void LogoutGoesToTheLogoutPage()
+        public void LogoutSignsTheUserOutToTheIntroScreen()
         {
             using var app = new AppSession();
             OpenSettings(app);
-            ProbeLogoutPage(app);
-            Assert.Contains("(LogoutProbePage)", app.Host.FindAndTap("Logout"));
+            app.Host.FindAndTap("Logout");
+            Assert.Contains("(IntroPage)", app.Host.Screen());
+            Assert.Null(app.Resolve<IAuthenticationService>().CurrentUser);
         }
     }
 }

@@ -1,7 +1,5 @@
 using System;
 using System.Threading;
-using Prism;
-using Prism.Ioc;
 using RalteLix.Services.Interfaces;
 using Xamarin.Essentials;
 using Xamarin.Forms;
@@ -11,21 +9,7 @@ namespace RalteLix.Tests
 {
     public class SignInTests
     {
-        /// <summary>
-        /// A blank page for each tab key of App.APP_INITIALIZATION_URL, so MainPage opens before
-        /// the tab pages are in the build; the app's own registrations, made after the
-        /// platform's, replace them.
-        /// </summary>
-        private sealed class BlankTabs : IPlatformInitializer
-        {
-            public void RegisterTypes(IContainerRegistry containerRegistry)
-            {
-                foreach (var key in new[] { "ProfilePage", "AddGroundsPage", "AddMatchPage", "RankingPage", "FeedPage" })
-                    containerRegistry.RegisterForNavigation<ContentPage>(key);
-            }
-        }
-
-        private static AppSession NewApp() => new AppSession { Platform = new BlankTabs() };
+        private static AppSession NewApp() => new AppSession();
 
         /// <summary>Reads the screen until it shows the text: work the app runs off the loop (Task.Run) is not waited for by the host.</summary>
         private static string ScreenShowing(AppSession app, string text)
@@ -147,12 +131,10 @@ namespace RalteLix.Tests
             app.Register("Ann", "ann@example.com");
             Preferences.Set("AuthCode", "stale-token");
             app.Start();
-            AssertOnTabs(app);
 
-            var auth = app.Resolve<IAuthenticationService>();
-            app.Host.OnLoop(() => { auth.RefreshUser(); });
-
+            // The tabs' first calls are refused, which signs the user out.
             Assert.Contains("(IntroPage)", ScreenShowing(app, "(IntroPage)"));
+            var auth = app.Resolve<IAuthenticationService>();
             Assert.Null(auth.CurrentUser);
             Assert.Contains("(IntroPage)", app.Restart());
         }

@@ -202,7 +202,7 @@ namespace RalteLix.Tests
             Assert.Contains("Great terrace", screen);
             Assert.Contains("[View all reviews (1)]", screen);
 
-            app.Host.FindAndTap("...");
+            app.Host.FindAndTap("icon:f142");
             app.Host.FindAndTap("Delete review");
             screen = app.Host.FindAndTap("Delete");
             Assert.DoesNotContain("Great terrace", screen);

@@ -15,6 +15,9 @@ namespace RalteLix.Views
 
             // The review options come from the member piece .5.
             reviewOptionsPopup.PopupView.ContentTemplate = CreateReviewOptionsTemplate();
+
+            // Each review shows through the review row of piece .7.
+            BindableLayout.SetItemTemplate(reviewsList, new DataTemplate(new ReviewItemTemplate().LoadDataTemplate));
         }
     }
 }

@@ -1,7 +1,11 @@
-// Stand-in for Xamarin.Forms.Maps' Position, Distance and MapSpan (Xamarin.Forms.Maps): coordinates, lengths and the region a map shows.
+// Stand-in for Position, Distance and MapSpan of Xamarin.Forms.Maps and, compiled again with BETTERMAPS, of Xamarin.Forms.BetterMaps: coordinates, lengths and the region a map shows.
 using System;
 
+#if !BETTERMAPS
 namespace Xamarin.Forms.Maps
+#else
+namespace Xamarin.Forms.BetterMaps
+#endif
 {
     /// <summary>A point on the earth in degrees; latitude is clamped to [-90, 90], longitude wrapped into [-180, 180].</summary>
     public struct Position : IEquatable<Position>

@@ -1,10 +1,15 @@
-// Stand-in for Xamarin.Forms.Maps' Map and Pin (Xamarin.Forms.Maps): a map keeps its pins (built from ItemsSource through ItemTemplate) and its visible region; nothing is drawn.
+// Stand-in for Map and Pin of Xamarin.Forms.Maps and, compiled again with BETTERMAPS, of Xamarin.Forms.BetterMaps: a map keeps its pins (built from ItemsSource through ItemTemplate) and its visible region (BetterMaps' raises MapClicked when the host taps it); nothing is drawn.
 using System.Collections;
 using System.Collections.ObjectModel;
 using System.Collections.Specialized;
 
+#if !BETTERMAPS
 namespace Xamarin.Forms.Maps
+#else
+namespace Xamarin.Forms.BetterMaps
+#endif
 {
+#if !BETTERMAPS
     public enum PinType
     {
         Generic,
@@ -13,6 +18,7 @@ namespace Xamarin.Forms.Maps
         SearchResult
     }
 
+#endif
     public class Pin : BindableObject
     {
         public static readonly BindableProperty LabelProperty =
@@ -24,8 +30,13 @@ namespace Xamarin.Forms.Maps
         public static readonly BindableProperty PositionProperty =
             BindableProperty.Create(nameof(Position), typeof(Position), typeof(Pin), default(Position));
 
+#if !BETTERMAPS
         public static readonly BindableProperty TypeProperty =
             BindableProperty.Create(nameof(Type), typeof(PinType), typeof(Pin), PinType.Generic);
+#else
+        public static readonly BindableProperty TintColorProperty =
+            BindableProperty.Create(nameof(TintColor), typeof(Color), typeof(Pin), Color.Default);
+#endif
 
         public string Label
         {
@@ -45,15 +56,43 @@ namespace Xamarin.Forms.Maps
             set => SetValue(PositionProperty, value);
         }
 
+#if !BETTERMAPS
         public PinType Type
+#else
+        public Color TintColor
+#endif
         {
+#if !BETTERMAPS
             get => (PinType)GetValue(TypeProperty);
             set => SetValue(TypeProperty, value);
+#else
+            get => (Color)GetValue(TintColorProperty);
+            set => SetValue(TintColorProperty, value);
+#endif
         }
 
         public override string ToString() => $"{Label} {Position}";
     }
 
+#if BETTERMAPS
+    public enum MapType
+    {
+        Street,
+        Satellite,
+        Hybrid
+    }
+
+    public class MapClickedEventArgs : System.EventArgs
+    {
+        public MapClickedEventArgs(Position position)
+        {
+            Position = position;
+        }
+
+        public Position Position { get; }
+    }
+
+#endif
     /// <summary>
     /// Keeps <see cref="Pins"/> and <see cref="VisibleRegion"/>. When ItemsSource is set (or its collection
     /// changes) the pins are rebuilt: one per item, from ItemTemplate with BindingContext = the item, or the item
@@ -72,6 +111,16 @@ namespace Xamarin.Forms.Maps
         public static readonly BindableProperty IsShowingUserProperty =
             BindableProperty.Create(nameof(IsShowingUser), typeof(bool), typeof(Map), false);
 
+#if BETTERMAPS
+        public static readonly BindableProperty MapTypeProperty =
+            BindableProperty.Create(nameof(MapType), typeof(MapType), typeof(Map), MapType.Street);
+
+        /// <summary>A region to show, as a bindable value: setting it moves the map there.</summary>
+        public static readonly BindableProperty SourceMapSpanProperty =
+            BindableProperty.Create(nameof(SourceMapSpan), typeof(MapSpan), typeof(Map),
+                propertyChanged: (b, o, n) => { if (n is MapSpan span) ((Map)b).MoveToRegion(span); });
+
+#endif
         public Map()
         {
         }
@@ -99,6 +148,23 @@ namespace Xamarin.Forms.Maps
             set => SetValue(IsShowingUserProperty, value);
         }
 
+#if BETTERMAPS
+        public MapType MapType
+        {
+            get => (MapType)GetValue(MapTypeProperty);
+            set => SetValue(MapTypeProperty, value);
+        }
+
+        public MapSpan SourceMapSpan
+        {
+            get => (MapSpan)GetValue(SourceMapSpanProperty);
+            set => SetValue(SourceMapSpanProperty, value);
+        }
+
+        /// <summary>Raised by <see cref="SendMapClicked"/>.</summary>
+        public event System.EventHandler<MapClickedEventArgs> MapClicked;
+
+#endif
         public ObservableCollection<Pin> Pins { get; } = new ObservableCollection<Pin>();
 
         /// <summary>The region last moved to (null until then).</summary>
@@ -108,6 +174,14 @@ namespace Xamarin.Forms.Maps
         {
             VisibleRegion = mapSpan;
             OnPropertyChanged(nameof(VisibleRegion));
+#if BETTERMAPS
+        }
+
+        /// <summary>What a finger tap on the map at <paramref name="position"/> does: raises MapClicked.</summary>
+        public void SendMapClicked(Position position)
+        {
+            MapClicked?.Invoke(this, new MapClickedEventArgs(position));
+#endif
         }
 
         private void OnItemsSourceChanged(IEnumerable oldSource, IEnumerable newSource)

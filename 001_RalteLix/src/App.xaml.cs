@@ -4,7 +4,15 @@ using RalteLix.Common.Communication;
 using RalteLix.Services;
 using RalteLix.Services.Interfaces;
 using RalteLix.ViewModels;
+using RalteLix.ViewModels.Modals;
+using RalteLix.ViewModels.Onboarding;
+using RalteLix.ViewModels.Profile;
+using RalteLix.ViewModels.Subscription;
 using RalteLix.Views;
+using RalteLix.Views.Modals;
+using RalteLix.Views.Onboarding;
+using RalteLix.Views.Profile;
+using RalteLix.Views.Subscription;
 using TinyMessenger;
 using Microsoft.Extensions.Caching.Memory;
 using Prism;
@@ -114,14 +122,14 @@ namespace RalteLix
             containerRegistry.RegisterForNavigation<IntroPage, IntroViewModel>();
 
             // Sign-in and registration
-            containerRegistry.RegisterForNavigation<Views.Onboarding.LoginByEmailPage, ViewModels.Onboarding.LoginByEmailViewModel>();
-            containerRegistry.RegisterForNavigation<Views.Onboarding.LoginPage, ViewModels.Onboarding.LoginViewModel>();
-            containerRegistry.RegisterForNavigation<Views.Onboarding.LoginConfirmPage, ViewModels.Onboarding.LoginConfirmViewModel>();
-            containerRegistry.RegisterForNavigation<Views.Onboarding.RegisterPage, ViewModels.Onboarding.RegisterViewModel>();
-            containerRegistry.RegisterForNavigation<Views.Onboarding.RegionSelectionPage, ViewModels.Onboarding.RegionSelectionViewModel>();
-            containerRegistry.RegisterForNavigation<Views.Onboarding.RegisterByEmailConfirmPage, ViewModels.Onboarding.RegisterByEmailConfirmViewModel>();
-            containerRegistry.RegisterForNavigation<Views.Onboarding.RegisterConfirmPage, ViewModels.Onboarding.RegisterConfirmViewModel>();
-            containerRegistry.RegisterForNavigation<Views.Onboarding.RegisterSuccessPage, ViewModels.Onboarding.RegisterSuccessViewModel>();
+            containerRegistry.RegisterForNavigation<LoginByEmailPage, LoginByEmailViewModel>();
+            containerRegistry.RegisterForNavigation<LoginPage, LoginViewModel>();
+            containerRegistry.RegisterForNavigation<LoginConfirmPage, LoginConfirmViewModel>();
+            containerRegistry.RegisterForNavigation<RegisterPage, RegisterViewModel>();
+            containerRegistry.RegisterForNavigation<RegionSelectionPage, RegionSelectionViewModel>();
+            containerRegistry.RegisterForNavigation<RegisterByEmailConfirmPage, RegisterByEmailConfirmViewModel>();
+            containerRegistry.RegisterForNavigation<RegisterConfirmPage, RegisterConfirmViewModel>();
+            containerRegistry.RegisterForNavigation<RegisterSuccessPage, RegisterSuccessViewModel>();
             containerRegistry.RegisterForNavigation<VerifyEmailPage, VerifyEmailViewModel>();
             containerRegistry.RegisterForNavigation<LogoutPage, LogoutViewModel>();
 
@@ -143,9 +151,9 @@ namespace RalteLix
             containerRegistry.RegisterForNavigation<MatchesPage, MatchesViewModel>();
             containerRegistry.RegisterForNavigation<ImagesPage, ImagesViewModel>();
             containerRegistry.RegisterForNavigation<ImagePage, ImageViewModel>();
-            containerRegistry.RegisterForNavigation<Views.Modals.GroundSelectionPage, ViewModels.Modals.GroundSelectionViewModel>();
-            containerRegistry.RegisterForNavigation<Views.Modals.ClubSelectionPage, ViewModels.Modals.ClubSelectionViewModel>();
-            containerRegistry.RegisterForNavigation<Views.Modals.MatchAddedPage, ViewModels.Modals.MatchAddedViewModel>();
+            containerRegistry.RegisterForNavigation<GroundSelectionPage, GroundSelectionViewModel>();
+            containerRegistry.RegisterForNavigation<ClubSelectionPage, ClubSelectionViewModel>();
+            containerRegistry.RegisterForNavigation<MatchAddedPage, MatchAddedViewModel>();
 
             // Reviews
             containerRegistry.RegisterForNavigation<AddReviewPage, AddReviewViewModel>();
@@ -171,27 +179,26 @@ namespace RalteLix
             containerRegistry.RegisterForNavigation<ProgressPage, ProgressViewModel>();
             containerRegistry.RegisterForNavigation<ProgressDetailPage, ProgressDetailViewModel>();
             containerRegistry.RegisterForNavigation<MapDistancePage, MapDistanceViewModel>();
-            containerRegistry.RegisterForNavigation<SeasonSelectionPage, ViewModels.Onboarding.SeasonSelectionViewModel>();
+            containerRegistry.RegisterForNavigation<SeasonSelectionPage, SeasonSelectionViewModel>();
             containerRegistry.RegisterForNavigation<AnalyticsPage, AnalyticsViewModel>();
             containerRegistry.RegisterForNavigation<StatsPage, StatsViewModel>();
-            containerRegistry.RegisterForNavigation<ExportPage, ViewModels.Modals.ExportViewModel>();
+            containerRegistry.RegisterForNavigation<ExportPage, ExportViewModel>();
 
             // Profile editing and subscription
-            containerRegistry.RegisterForNavigation<Views.Profile.EditProfilePage, ViewModels.Profile.EditProfileViewModel>();
-            containerRegistry.RegisterForNavigation<Views.Profile.EditNamePage, ViewModels.Profile.EditNameViewModel>();
-            containerRegistry.RegisterForNavigation<Views.Profile.EditEmailPage, ViewModels.Profile.EditEmailViewModel>();
-            containerRegistry.RegisterForNavigation<Views.Profile.EditContactFieldVerifyPage, ViewModels.Profile.EditContactFieldVerifyViewModel>();
-            containerRegistry.RegisterForNavigation<Views.Profile.EditTelephonePage, ViewModels.Onboarding.EditTelephoneViewModel>();
-            containerRegistry.RegisterForNavigation<Views.Profile.EditTelephoneVerifyPage, ViewModels.Profile.EditTelephoneVerifyViewModel>();
-            containerRegistry.RegisterForNavigation<Views.Profile.EditProfileImagePage, ViewModels.Profile.EditProfileImageViewModel>();
-            containerRegistry.RegisterForNavigation<Views.Profile.EditClubPage, ViewModels.Profile.EditClubViewModel>();
-            containerRegistry.RegisterForNavigation<Views.Profile.EditLocationPage, ViewModels.Profile.EditLocationViewModel>();
-            containerRegistry.RegisterForNavigation<Views.Profile.EditDistanceTypePage, ViewModels.Profile.EditDistanceTypeViewModel>();
-            containerRegistry.RegisterForNavigation<Views.Profile.DeleteAccountFeedbackPage, ViewModels.Profile.DeleteAccountFeedbackViewModel>();
-            containerRegistry.RegisterForNavigation<Views.Profile.DeleteAccountPage, ViewModels.Profile.DeleteAccountViewModel>();
-            containerRegistry.RegisterForNavigation<Views.Subscription.EditSubscriptionPage, ViewModels.Subscription.EditSubscriptionViewModel>();
-            containerRegistry.RegisterForNavigation<Views.Subscription.SubscribedPage, ViewModels.Subscription.SubscribedViewModel>();
-
+            containerRegistry.RegisterForNavigation<EditProfilePage, EditProfileViewModel>();
+            containerRegistry.RegisterForNavigation<EditNamePage, EditNameViewModel>();
+            containerRegistry.RegisterForNavigation<EditEmailPage, EditEmailViewModel>();
+            containerRegistry.RegisterForNavigation<EditContactFieldVerifyPage, EditContactFieldVerifyViewModel>();
+            containerRegistry.RegisterForNavigation<EditTelephonePage, EditTelephoneViewModel>();
+            containerRegistry.RegisterForNavigation<EditTelephoneVerifyPage, EditTelephoneVerifyViewModel>();
+            containerRegistry.RegisterForNavigation<EditProfileImagePage, EditProfileImageViewModel>();
+            containerRegistry.RegisterForNavigation<EditClubPage, EditClubViewModel>();
+            containerRegistry.RegisterForNavigation<EditLocationPage, EditLocationViewModel>();
+            containerRegistry.RegisterForNavigation<EditDistanceTypePage, EditDistanceTypeViewModel>();
+            containerRegistry.RegisterForNavigation<DeleteAccountFeedbackPage, DeleteAccountFeedbackViewModel>();
+            containerRegistry.RegisterForNavigation<DeleteAccountPage, DeleteAccountViewModel>();
+            containerRegistry.RegisterForNavigation<EditSubscriptionPage, EditSubscriptionViewModel>();
+            containerRegistry.RegisterForNavigation<SubscribedPage, SubscribedViewModel>();
         }
 
         public async Task RedirectToLogout()

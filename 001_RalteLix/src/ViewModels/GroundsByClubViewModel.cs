@@ -79,16 +79,6 @@ namespace RalteLix.ViewModels
         }
 
 
-        private IEnumerable<VisitedGroundViewModel> JoinGrounds(VisitedGroundViewModel g, IEnumerable<VisitedGroundViewModel> gs)
-        {
-            return new VisitedGroundViewModel[] { g }.Union(gs);
-        }
-
-        private string GetKey(int groundId, int visitType)
-        {
-            return $"{groundId}_{visitType}";
-        }
-
         /// <summary>
         /// Not awaited: the caller returns at once, and the result arrives later on the main
         /// thread.
@@ -103,29 +93,10 @@ namespace RalteLix.ViewModels
 
                 Task.Run(async () => {
                     var visits = await Visits.Visits(false);
-                    // Same "groundId_visitType" key as GetKey, e.g. "42_2" for ground 42 with
-                    // visit type 2.
-                    var dictionaryVisits = visits.ToDictionary(x => GetKey(x.GroundId, x.VisitType));
-
-                    var userId = Authentication.CurrentUser.GetUserId();
 
                     var clubs = await Clubs.Clubs(CompetitionId);
 
-                    // A ground shared by several clubs, or current for one and former for another,
-                    // gets one view model, so marking it once shows in every group. Visit types 1
-                    // and 2 give the two visit ids; HasMatches is read from the type 1 visit only.
-                    // The result is keyed by GroundCode.
-                    var uniqueGrounds = clubs.Select(c => c.CurrentGround).Union(clubs.SelectMany(c => c.PreviousGrounds)).Distinct(new BasicGroundComparer()).Select(s => new VisitedGroundViewModel(NavigationService, Visits, userId, s, dictionaryVisits.ItemIdOrNull(GetKey(s.Id, 1)), dictionaryVisits.ItemIdOrNull(GetKey(s.Id, 2)), dictionaryVisits.ContainsKey(GetKey(s.Id,1)) && dictionaryVisits[GetKey(s.Id, 1)].HasMatches)).ToDictionary(d => d.GroundCode);
-
-                    // Lookups use the ground Id on a dictionary keyed by GroundCode, so GroundCode
-                    // must equal Id or these throw KeyNotFoundException. Union puts the current
-                    // ground first and drops a former ground equal to it.
-                    var groundGroups = clubs.Select(c => new GroundGroup(JoinGrounds(uniqueGrounds[c.CurrentGround.Id], c.PreviousGrounds.Select(pg => {
-                        return uniqueGrounds[pg.Id];
-                    })))
-                    {
-                        GroupName = c.Name
-                    }).ToObservableCollection();
+                    var groundGroups = GroupByClub(clubs, visits);
 
                     // Grounds is bound to the UI, so it is replaced on the main thread.
                     Device.BeginInvokeOnMainThread(() =>

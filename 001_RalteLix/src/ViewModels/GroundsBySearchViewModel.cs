@@ -1,15 +1,9 @@
 using RalteLix.Common.Communication;
-using RalteLix.Common.Utilities.Comparers;
-using RalteLix.Models;
-using RalteLix.Models.Extensions;
 using RalteLix.Services.Interfaces;
-using RalteLix.Utilities;
 using RalteLix.ViewModels.Partials;
 using Prism.Navigation;
 using Prism.Navigation.TabbedPages;
 using System;
-using System.Collections.Generic;
-using System.Linq;
 using System.Threading.Tasks;
 using Xamarin.CommunityToolkit.ObjectModel;
 using Xamarin.Forms;
@@ -63,19 +57,8 @@ namespace RalteLix.ViewModels
             set => SetProperty(ref _searchTerm, value);
         }
 
-        private IEnumerable<VisitedGroundViewModel> JoinGrounds(VisitedGroundViewModel g, IEnumerable<VisitedGroundViewModel> gs)
-        {
-            return new VisitedGroundViewModel[] { g }.Union(gs);
-        }
-
-        private string GetKey(int groundId, int visitType)
-        {
-            return $"{groundId}_{visitType}";
-        }
-
         /// <summary>
-        /// The clubs found, each as a group of its grounds; a ground shared by two clubs gets one
-        /// row view model, as in GroundsByClubViewModel.
+        /// The clubs found, each as a group of its grounds.
         /// </summary>
         private async Task LoadGrounds(string phrase)
         {
@@ -85,18 +68,10 @@ namespace RalteLix.ViewModels
                 try
                 {
                     var visits = await Visits.Visits(false);
-                    var dictionaryVisits = visits.ToDictionary(x => GetKey(x.GroundId, x.VisitType));
-
-                    var userId = Authentication.CurrentUser.GetUserId();
 
                     var clubs = await Clubs.Search(phrase);
 
-                    var uniqueGrounds = clubs.Select(c => c.CurrentGround).Union(clubs.SelectMany(c => c.PreviousGrounds)).Distinct(new BasicGroundComparer()).Select(s => new VisitedGroundViewModel(NavigationService, Visits, userId, s, dictionaryVisits.ItemIdOrNull(GetKey(s.Id, 1)), dictionaryVisits.ItemIdOrNull(GetKey(s.Id, 2)), dictionaryVisits.ContainsKey(GetKey(s.Id, 1)) && dictionaryVisits[GetKey(s.Id, 1)].HasMatches)).ToDictionary(d => d.GroundCode);
-
-                    var groundGroups = clubs.Select(c => new GroundGroup(JoinGrounds(uniqueGrounds[c.CurrentGround.Id], c.PreviousGrounds.Select(pg => uniqueGrounds[pg.Id])))
-                    {
-                        GroupName = c.Name
-                    }).ToObservableCollection();
+                    var groundGroups = GroupByClub(clubs, visits);
 
                     Device.BeginInvokeOnMainThread(() =>
                     {

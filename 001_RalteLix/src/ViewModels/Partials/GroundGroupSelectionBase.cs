@@ -1,4 +1,8 @@
 using RalteLix.Common.Models.Tx;
+using RalteLix.Common.Utilities.Comparers;
+using RalteLix.Models.Extensions;
+using RalteLix.Utilities;
+using System.Collections.Generic;
 using RalteLix.Messages;
 using RalteLix.Models;
 using System.Collections.ObjectModel;
@@ -104,6 +108,45 @@ namespace RalteLix.ViewModels.Partials
             {
                 SetProperty(ref _grounds, value);
             }
+        }
+
+        private IEnumerable<VisitedGroundViewModel> JoinGrounds(VisitedGroundViewModel g, IEnumerable<VisitedGroundViewModel> gs)
+        {
+            return new VisitedGroundViewModel[] { g }.Union(gs);
+        }
+
+        private string GetKey(int groundId, int visitType)
+        {
+            return $"{groundId}_{visitType}";
+        }
+
+        /// <summary>
+        /// Each club as a group of its current ground and then its former ones, the rows marked
+        /// from the user's visits.
+        /// </summary>
+        protected ObservableCollection<GroundGroup> GroupByClub(IEnumerable<Club> clubs, IEnumerable<VisitSummary> visits)
+        {
+            // Same "groundId_visitType" key as GetKey, e.g. "42_2" for ground 42 with
+            // visit type 2.
+            var dictionaryVisits = visits.ToDictionary(x => GetKey(x.GroundId, x.VisitType));
+
+            var userId = Authentication.CurrentUser.GetUserId();
+
+            // A ground shared by several clubs, or current for one and former for another,
+            // gets one view model, so marking it once shows in every group. Visit types 1
+            // and 2 give the two visit ids; HasMatches is read from the type 1 visit only.
+            // The result is keyed by GroundCode.
+            var uniqueGrounds = clubs.Select(c => c.CurrentGround).Union(clubs.SelectMany(c => c.PreviousGrounds)).Distinct(new BasicGroundComparer()).Select(s => new VisitedGroundViewModel(NavigationService, Visits, userId, s, dictionaryVisits.ItemIdOrNull(GetKey(s.Id, 1)), dictionaryVisits.ItemIdOrNull(GetKey(s.Id, 2)), dictionaryVisits.ContainsKey(GetKey(s.Id,1)) && dictionaryVisits[GetKey(s.Id, 1)].HasMatches)).ToDictionary(d => d.GroundCode);
+
+            // Lookups use the ground Id on a dictionary keyed by GroundCode, so GroundCode
+            // must equal Id or these throw KeyNotFoundException. Union puts the current
+            // ground first and drops a former ground equal to it.
+            return clubs.Select(c => new GroundGroup(JoinGrounds(uniqueGrounds[c.CurrentGround.Id], c.PreviousGrounds.Select(pg => {
+                return uniqueGrounds[pg.Id];
+            })))
+            {
+                GroupName = c.Name
+            }).ToObservableCollection();
         }
 
         private void EvaluateIfDirty()

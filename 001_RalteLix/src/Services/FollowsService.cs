@@ -30,14 +30,7 @@ namespace RalteLix.Services
 
         public async Task<List<Friend>> Follows(bool forceRefresh)
         {
-            if (!forceRefresh && Cache.TryGetValue(CacheKeys.Follow.Follows, out List<Friend> follows))
-            {
-                return follows;
-            }
-
-            follows = await Api.GetApiClient().Follows(Authentication.CurrentUser.Id);
-            Cache.Set(CacheKeys.Follow.Follows, follows);
-            return follows;
+            return await Cached(CacheKeys.Follow.Follows, forceRefresh, () => Api.GetApiClient().Follows(Authentication.CurrentUser.Id));
         }
 
         public async Task<int> FollowedByCount(int userId)

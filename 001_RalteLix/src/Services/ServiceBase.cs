@@ -2,6 +2,8 @@ using RalteLix.Common.Communication;
 using RalteLix.Services.Interfaces;
 using Microsoft.Extensions.Caching.Memory;
 using Prism.Navigation;
+using System;
+using System.Threading.Tasks;
 using TinyMessenger;
 
 namespace RalteLix.Services
@@ -38,6 +40,22 @@ namespace RalteLix.Services
             Authentication = authentication;
             Api = apiClientFactory;
             Messaging = messaging;
+        }
+
+        /// <summary>
+        /// The value kept in the memory cache under key; when forced or absent, fetch fills it
+        /// again.
+        /// </summary>
+        protected async Task<T> Cached<T>(string key, bool forceRefresh, Func<Task<T>> fetch)
+        {
+            if (!forceRefresh && Cache.TryGetValue(key, out T value))
+            {
+                return value;
+            }
+
+            value = await fetch();
+            Cache.Set(key, value);
+            return value;
         }
     }
 }

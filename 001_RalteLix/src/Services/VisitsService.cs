@@ -37,14 +37,7 @@ namespace RalteLix.Services
         /// </summary>
         public async Task<List<VisitSummary>> Visits(bool forceRefresh)
         {
-            if (!forceRefresh && Cache.TryGetValue(CacheKeys.Visit.Visits, out List<VisitSummary> visits))
-            {
-                return visits;
-            }
-
-            visits = await Api.GetApiClient().UserVisits(Authentication.CurrentUser.Id) ?? new List<VisitSummary>();
-            Cache.Set(CacheKeys.Visit.Visits, visits);
-            return visits;
+            return await Cached(CacheKeys.Visit.Visits, forceRefresh, async () => await Api.GetApiClient().UserVisits(Authentication.CurrentUser.Id) ?? new List<VisitSummary>());
         }
 
         public async Task<Guid> Add(VisitCompact visit)

@@ -84,7 +84,7 @@ namespace RalteLix.StandIn.Host
 
         // ---------------------------------------------------------------- commands
 
-        /// <summary>Carries out one command line (tap N, type N text, back, quit) and returns what the screen then shows.</summary>
+        /// <summary>Carries out one command line (tap N, type N text, back, scroll, quit) and returns what the screen then shows.</summary>
         public string Run(string command)
         {
             var text = (command ?? "").Trim();
@@ -99,12 +99,13 @@ namespace RalteLix.StandIn.Host
                     if (int.TryParse(number, out var m)) return TypeText(m, space < 0 ? "" : rest.Substring(space + 1));
                     break;
                 case "back": return Back();
+                case "scroll": return Scroll();
                 case "quit":
                     Closed = true;
                     return "";
                 case "": return Screen();
             }
-            Notice("(commands: tap N | type N text | back | quit)");
+            Notice("(commands: tap N | type N text | back | scroll | quit)");
             return Screen();
         }
 
@@ -132,6 +133,14 @@ namespace RalteLix.StandIn.Host
         public string Back()
         {
             Act(BackOnLoop);
+            return Screen();
+        }
+
+        /// <summary>A finger scrolling to the end of the lists on the screen: each that has a remaining-items threshold is told it was reached.</summary>
+        public string Scroll()
+        {
+            var lists = Current?.Lists.Where(l => l.RemainingItemsThreshold >= 0).ToList() ?? new List<ItemsView>();
+            Act(() => lists.ForEach(l => l.SendRemainingItemsThresholdReached()));
             return Screen();
         }
 

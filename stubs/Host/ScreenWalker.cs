@@ -35,6 +35,8 @@ namespace RalteLix.StandIn.Host
         public Page Page { get; internal set; }
         public HostDialog Dialog { get; internal set; }
         public IReadOnlyList<ScreenLine> Lines { get; internal set; }
+        /// <summary>The lists (ItemsViews) that show on the screen.</summary>
+        public IReadOnlyList<ItemsView> Lists { get; internal set; }
         public ScreenLine Line(int number) => Lines.FirstOrDefault(l => l.Number == number);
         public override string ToString()
         {
@@ -60,6 +62,7 @@ namespace RalteLix.StandIn.Host
 
         private readonly HostDialogs dialogs;
         private readonly List<ScreenLine> lines = new List<ScreenLine>();
+        private readonly List<ItemsView> lists = new List<ItemsView>();
         private readonly HashSet<object> visited = new HashSet<object>(ReferenceEqualityComparer.Instance);
         private readonly List<object> path = new List<object>();
         private readonly Dictionary<object, string> hints = new Dictionary<object, string>(ReferenceEqualityComparer.Instance);
@@ -159,6 +162,7 @@ namespace RalteLix.StandIn.Host
             var n = 0;
             foreach (var l in w.lines) if (l.Numbered) l.Number = ++n;
             snap.Lines = w.lines;
+            snap.Lists = w.lists;
             return snap;
         }
 
@@ -186,6 +190,7 @@ namespace RalteLix.StandIn.Host
                 // An open popup inside the page covers it: only the popup is shown.
                 var popup = openPopups[openPopups.Count - 1];
                 lines.Clear();
+                lists.Clear();
                 visited.Clear();
                 snap.Title = "popup in " + snap.Title;
                 Walk(popup);
@@ -464,6 +469,7 @@ namespace RalteLix.StandIn.Host
 
         private void WalkItemsView(ItemsView iv)
         {
+            lists.Add(iv);
             var structured = iv as StructuredItemsView;
             if (structured != null) WalkHeader(iv, structured.HeaderTemplate != null && structured.Header != null ? ItemView(iv, structured.Header, structured.HeaderTemplate) : structured.Header);
             var items = iv.ItemsSource?.Cast<object>().ToList() ?? new List<object>();

@@ -98,13 +98,14 @@ namespace RalteLix.Tests
             var vm = (FeedViewModel)page.BindingContext;
             Assert.Equal(20, vm.Loader.Result.Count);
 
-            app.Host.OnLoop(() => page.CollectionView.RemainingItemsThresholdReachedCommand.Execute(null));
-            app.Host.Screen();
-
-            var contents = vm.Loader.Result.Select(i => i.Content).ToList();
             var expected = Enumerable.Range(1, 24).Reverse().Select(i => "Update " + i).Append("Off to the match");
-            Assert.Equal(expected, contents);
-            Assert.Equal(25, vm.Loader.Result.Select(i => i.TargetEntityId).Distinct().Count());
+            for (var scroll = 0; scroll < 2; scroll++)
+            {
+                // The second scroll reaches the end of the feed: it adds nothing and repeats nothing.
+                app.Host.Run("scroll");
+                Assert.Equal(expected, vm.Loader.Result.Select(i => i.Content));
+                Assert.Equal(25, vm.Loader.Result.Select(i => i.TargetEntityId).Distinct().Count());
+            }
         }
 
         [Fact]

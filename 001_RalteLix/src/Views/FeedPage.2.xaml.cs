@@ -53,6 +53,7 @@ namespace RalteLix.Views
 
             // The collection asks for more items through LoadMoreCommand once scrolling reaches
             // its remaining-items threshold.
+            collection.RemainingItemsThreshold = 0;
             collection.SetBinding(ItemsView.RemainingItemsThresholdReachedCommandProperty, nameof(FeedViewModel.LoadMoreCommand));
             collection.SetBinding(ItemsView.ItemsSourceProperty, "Loader.Result");
             // Binding the header to the page's binding context lets the header template's buttons

@@ -56,6 +56,10 @@ namespace RalteLix.Tests
             screen = app.Host.FindAndTap("tab: Following");
             Assert.DoesNotContain("Bob Hart", screen);
             Assert.Contains("Cat Moss", screen);
+            Assert.DoesNotContain("[Follow]", screen);
+            app.Host.FindAndTap("[Unfollow]");
+            screen = Open(app, "FollowsPage", ("userId", ann.Id), ("userFullName", ann.FullName), ("tabName", "Following"));
+            Assert.DoesNotContain("Cat Moss", screen);
 
             app.Host.FindAndTap("tab: Followers");
             screen = app.Host.FindAndTap("Bob Hart");

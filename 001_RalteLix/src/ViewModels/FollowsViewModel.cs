@@ -155,7 +155,8 @@ namespace RalteLix.ViewModels
 
             foreach (var f in friends ?? new List<Friend>())
             {
-                items.Add(new ContactViewModel(ContactsSvc, Messaging, Authentication, Avatars, NavigationService, FollowsSvc, f));
+                // A row offers Follow (IsActiveUser) unless the user already follows them, when it offers Unfollow.
+                items.Add(new ContactViewModel(ContactsSvc, Messaging, Authentication, Avatars, NavigationService, FollowsSvc, f) { IsActiveUser = !f.IFollow });
             }
 
             return friends?.Count == PageSize;

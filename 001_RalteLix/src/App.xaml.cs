@@ -130,6 +130,7 @@ namespace RalteLix
             containerRegistry.RegisterForNavigation<RegisterByEmailConfirmPage, RegisterByEmailConfirmViewModel>();
             containerRegistry.RegisterForNavigation<RegisterConfirmPage, RegisterConfirmViewModel>();
             containerRegistry.RegisterForNavigation<RegisterSuccessPage, RegisterSuccessViewModel>();
+            containerRegistry.RegisterForNavigation<FindClubPage, FindClubViewModel>();
             containerRegistry.RegisterForNavigation<VerifyEmailPage, VerifyEmailViewModel>();
             containerRegistry.RegisterForNavigation<LogoutPage, LogoutViewModel>();
 

@@ -116,12 +116,33 @@ namespace RalteLix.Tests
             Assert.Contains("RegisterByEmailConfirmPage", app.Host.FindAndTap("Create account"));
             app.Host.Type("Code", app.Server.LastCodeFor("cat@example.com"));
             Assert.Contains("RegisterSuccessPage", app.Host.FindAndTap("Complete"));
-            app.Host.FindAndTap("Select your team");
+            Assert.Contains("FindClubPage", app.Host.FindAndTap("Select your team"));
+            app.Host.Type("find your team", "brae");
+            ScreenShowing(app, "[Select]");
+            app.Host.FindAndTap("[Select]");
             AssertOnTabs(app);
+            Assert.Contains("Glenbrae Rovers", app.Host.FindAndTap("Edit profile"));
 
             var user = app.Resolve<IAuthenticationService>().CurrentUser;
             Assert.Equal("Cat", user.FullName);
             Assert.Equal("IE", user.RegionCode);
+        }
+
+        [Fact]
+        public void RegisterThenSkipTheTeamOpensTheTabsWithNoClub()
+        {
+            using var app = NewApp();
+            app.Start();
+            app.Host.FindAndTap("Create account");
+            app.Host.Type("Name", "Dee");
+            app.Host.Type("Email address", "dee@example.com");
+            app.Host.FindAndTap("Create account");
+            app.Host.Type("Code", app.Server.LastCodeFor("dee@example.com"));
+            app.Host.FindAndTap("Complete");
+            app.Host.FindAndTap("Select your team");
+            app.Host.FindAndTap("Skip");
+            AssertOnTabs(app);
+            Assert.Contains("Select club", app.Host.FindAndTap("Edit profile"));
         }
 
         [Fact]

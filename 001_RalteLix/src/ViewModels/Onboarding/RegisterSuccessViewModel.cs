@@ -8,7 +8,7 @@ using TinyMessenger;
 namespace RalteLix.ViewModels.Onboarding
 {
     /// <summary>
-    /// Shown once a new account is verified and signed in; it leads on to the tabs, profile first.
+    /// Shown once a new account is verified and signed in; it leads on to the team picker.
     /// </summary>
     public class RegisterSuccessViewModel : PrismBaseViewModel
     {
@@ -28,11 +28,11 @@ namespace RalteLix.ViewModels.Onboarding
         public ICommand GoToProfile { get; private set; }
 
         /// <summary>
-        /// Absolute, so Back cannot return to the registration pages.
+        /// The team picker, as onboarding; it goes on to the tabs.
         /// </summary>
         private async Task GoToProfileClicked()
         {
-            await NavigationService.NavigateAsync(App.APP_INITIALIZATION_URL);
+            await NavigationService.NavigateAsync("FindClubPage", new NavigationParameters {{"IsOnboarding", true}});
         }
 
         public override void OnNavigatedTo(INavigationParameters parameters)

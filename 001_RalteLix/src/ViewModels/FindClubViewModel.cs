@@ -57,7 +57,7 @@ namespace RalteLix.ViewModels
         public override void OnNavigatedTo(INavigationParameters parameters)
         {
             base.OnNavigatedTo(parameters);
-            IsOnboarding = parameters.ContainsKey("IsOnboarding");
+            IsOnboarding = parameters.GetValue<bool>("IsOnboarding");
         }
 
         public override void OnNavigatedFrom(INavigationParameters parameters)

@@ -98,7 +98,7 @@ namespace RalteLix.Server
                 var a = _achievements.FirstOrDefault(x => x.Id == r.G("achievementId")) ?? throw new ApiError(404, "Unknown achievement");
                 var userId = r.I("userId");
                 var d = AchievementOut<AchievementDetail>(a, userId);
-                d.Grounds = a.GroundIds.Select(GroundOrNull).Where(g => g != null).Select(GroundShallow).ToList();
+                d.Grounds = a.GroundIds.Select(GroundOrNull).Where(g => g != null).Select(g => GroundFull(g, r.Me)).ToList();
                 d.Visits = _visits.Where(v => v.UserId == userId && a.GroundIds.Contains(v.GroundId) && v.Date >= a.FromUtc && v.Date < a.UntilUtc).Select(VisitCompactOut).ToList();
                 return d;
             });

@@ -118,12 +118,13 @@ namespace RalteLix.Tests
             using var app = StartWithVisits();
             OpenProfile(app);
 
-            Tap(app, "1 grounds", "The Foundry Ground");
+            Assert.Contains("checkbox [x]", Tap(app, "1 grounds", "The Foundry Ground"));
             app.Host.Back();
-            Tap(app, "1 tours", "Riverside Lane");
+            Assert.Contains("checkbox [x]", Tap(app, "1 tours", "Riverside Lane"));
             app.Host.Back();
             Tap(app, "0 achievements", "Cymru Valleys League");
             var detail = Tap(app, "Northern Premier Division", "Kestrel Road");
+            Assert.Contains("home of Preston Kestrels", detail);
             Assert.Contains("Subscribe to Premium", detail);  // the achievement's map is for pro users
             app.Host.Back();
             app.Host.Back();
@@ -186,6 +187,42 @@ namespace RalteLix.Tests
             Assert.Equal("The Foundry Ground", book.Worksheet("Visits").Cell(2, 1).GetString());
             Assert.Equal("Riverside Lane", book.Worksheet("Visits").Cell(3, 1).GetString());
             Assert.Equal("Fine old stand", book.Worksheet("Reviews").Cell(2, 3).GetString());
+        }
+
+        [Fact]
+        public void ProfileFollowsGroundsTickedMatchesDeletedAndReviewsAddedOnOtherPages()
+        {
+            using var app = new AppSession();
+            app.Register("Ann Fan", "ann@fans.example");
+            app.Start();
+            Assert.Contains("No grounds, matches or reviews yet.", OpenProfile(app));
+            Call<IReviewsService, Guid>(app, r => r.AddReview(new Review { GroundId = 2, Title = "Fine old stand", Rating = 4 }));
+            app.Host.OnLoop(() => app.Resolve<TinyMessenger.ITinyMessengerHub>().Publish(new Messages.ReviewsChangedMessage { UserId = app.Resolve<IAuthenticationService>().CurrentUser.Id }));
+            Assert.DoesNotContain("No grounds, matches or reviews yet.", Loaded(app, app.Host.Screen(), "[1 reviews]"));
+            AddMatch(app, 13, new DateTime(2025, 9, 6, 15, 0, 0));
+            AddMatch(app, 13, new DateTime(2025, 10, 4, 15, 0, 0));
+
+            // Grounds ticked on the ground pages of the Browse list reach that list and the Profile.
+            app.Host.OnLoop(() => { ((App)app.Host.App).NavigationService.NavigateAsync("GroundsByClubPage", new NavigationParameters { { "competitionId", 1 }, { "competitionName", "Northern Premier Division" } }); });
+            foreach (var ground in new[] { "The Foundry Ground", "Riverside Lane" })
+            {
+                Tap(app, "[" + ground + "]", "For a match");
+                app.Host.Tap(app.Host.Current.Lines.First(l => l.Text == "For a match").Number - 1);
+                Tap(app, "[Save]", "Add a match");
+                Loaded(app, app.Host.Back(), "GroundsByClubPage");
+                Assert.Equal("checkbox [x]", app.Host.Current.Lines.SkipWhile(l => !l.Text.Contains(ground)).ElementAt(1).Text.Trim());
+            }
+            var screen = Loaded(app, app.Host.Back(), "[3 grounds]");  // and the matches' ground
+            Assert.Contains("2/4 grounds", screen);                     // Northern Premier Division
+            Assert.Contains("[2 matches]", screen);
+
+            Tap(app, "[2 matches]", "04 October, 2025");
+            Tap(app, "04 October, 2025", "icon:f142");
+            app.Host.FindAndTap("icon:f142");
+            app.Host.FindAndTap("Delete match");
+            app.Host.FindAndTap("Delete");
+            Loaded(app, app.Host.Screen(), "(MatchesPage)");
+            Loaded(app, app.Host.Back(), "[1 matches]");
         }
     }
 }

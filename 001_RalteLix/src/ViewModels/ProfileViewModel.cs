@@ -174,6 +174,7 @@ namespace RalteLix.ViewModels
                         SummaryReviews = revs;
                         TotalReviews = reviews?.ItemsTotal ?? 0;
                         HasReviews = TotalReviews > 0;
+                        HasNoActivities = !HasVisits && !HasMatches && !HasTours && !HasReviews;
                     });
                 }
                 catch (Exception ex)
@@ -485,6 +486,14 @@ namespace RalteLix.ViewModels
 
                     }));
                     _subscriptions.Add(Messaging.Subscribe<MatchAddedMessage>(m =>
+                    {
+                        RefreshVisitsData();
+                    }));
+                    _subscriptions.Add(Messaging.Subscribe<MatchDeletedMessage>(m =>
+                    {
+                        RefreshVisitsData();
+                    }));
+                    _subscriptions.Add(Messaging.Subscribe<GroundsVisitedChangedMessage>(m =>
                     {
                         RefreshVisitsData();
                     }));

@@ -2,6 +2,7 @@ using RalteLix.Common.Models.Tx;
 using RalteLix.Common.Utilities.Comparers;
 using RalteLix.Models.Extensions;
 using RalteLix.Utilities;
+using System;
 using System.Collections.Generic;
 using RalteLix.Messages;
 using RalteLix.Models;
@@ -22,6 +23,7 @@ namespace RalteLix.ViewModels.Partials
     public class GroundGroupSelectionBase : PrismBaseViewModel
     {
         private TinyMessageSubscriptionToken _groundVisitChangedSubscriptionToken;
+        private TinyMessageSubscriptionToken _groundsVisitedChangedSubscriptionToken;
 
         private ObservableCollection<GroundGroup> _grounds;
 
@@ -36,7 +38,7 @@ namespace RalteLix.ViewModels.Partials
             ITinyMessengerHub messaging)
             : base(navigationService, analyticsLoggingService, authentication, userRegions, profiles, avatars, clubs, visits, messaging)
         {
-            _groundVisitChangedSubscriptionToken = messaging.Subscribe<RefreshVisitsMessage>(m =>
+            Action<RefreshVisitsMessage> refreshVisits = m =>
             {
                 if (m.Scope == RefreshVisitsScope.All)
                 {
@@ -85,7 +87,10 @@ namespace RalteLix.ViewModels.Partials
                 {
                     Device.BeginInvokeOnMainThread(delegate { EvaluateIfDirty(); });
                 }
-            });
+            };
+            _groundVisitChangedSubscriptionToken = messaging.Subscribe(refreshVisits);
+            // A ground page saves its visits itself, so its message refreshes the rows as a commit does.
+            _groundsVisitedChangedSubscriptionToken = messaging.Subscribe<GroundsVisitedChangedMessage>(m => refreshVisits(new RefreshVisitsMessage { Scope = RefreshVisitsScope.All }));
         }
 
         public override void OnNavigatedFrom(INavigationParameters parameters)
@@ -94,6 +99,7 @@ namespace RalteLix.ViewModels.Partials
             if (parameters.GetNavigationMode() == NavigationMode.Back)
             {
                 Messaging.Unsubscribe(_groundVisitChangedSubscriptionToken);
+                Messaging.Unsubscribe(_groundsVisitedChangedSubscriptionToken);
                 Visits.BatchClear();
             }
         }

@@ -168,10 +168,10 @@ namespace RalteLix
             containerRegistry.Register<ITimeService, TimeService>();
             containerRegistry.Register(typeof(ISettingsDataStorageService), typeof(SettingsDataStorageService));
             containerRegistry.Register(typeof(IDataStorageService), typeof(DataStorageService));
-            containerRegistry.Register(typeof(ISessionService), typeof(SessionService));
+            containerRegistry.RegisterSingleton(typeof(ISessionService), typeof(SessionService));
             containerRegistry.Register(typeof(IRegistrationService), typeof(RegistrationService));
             containerRegistry.Register(typeof(IAuthenticationService), typeof(AuthenticationService));
-            containerRegistry.Register(typeof(IUserDetailsSyncService), typeof(UserDetailsSyncService));
+            containerRegistry.RegisterSingleton(typeof(IUserDetailsSyncService), typeof(UserDetailsSyncService));
 
             containerRegistry.Register<IPushNotificationIOS, PushNotificationIOS>();
         }
@@ -190,9 +190,9 @@ namespace RalteLix
 
                 containerRegistry.RegisterInstance<ISessionService>(new SessionService());
                 containerRegistry.RegisterInstance<IUserDetailsSyncService>(new UserDetailsSyncService());
-                // This captures the NavigationService that exists at registration time and passes
+                // This resolves a navigation service from the container and passes
                 // it to the singleton.
-                containerRegistry.RegisterInstance<INavigationServiceSingleton>(new NavigationServiceSingleton(NavigationService));
+                containerRegistry.RegisterInstance<INavigationServiceSingleton>(new NavigationServiceSingleton(this.Container.Resolve<INavigationService>()));
                 containerRegistry.RegisterInstance<ILocalPermissionsService>(new LocalPermissionsService(UserDialogs.Instance));
             }
             catch(Exception ex)

@@ -21,6 +21,7 @@ using Prism.Unity;
 using Prism.Navigation;
 using Syncfusion.Licensing;
 using System;
+using System.Threading.Tasks;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Prism.Ioc;
@@ -41,16 +42,26 @@ namespace RalteLix
         {
             InitializeComponent();
             AppEnviromentLogging();
-            // The awaited lambda only starts MockDataLoader, an async void. Navigation below can
-            // begin before the user is created or settings are loaded.
-            await Device.InvokeOnMainThreadAsync(() =>
+            // The awaited lambda completes once the user is created and settings are loaded, so
+            // navigation below starts only after that.
+            try
             {
-                MockDataLoader();
-            });
+                await Device.InvokeOnMainThreadAsync(() => LoadMockDataAsync());
+            }
+            catch (Exception ex)
+            {
+                Logger.WriteLine($"App.OnInitialized: {ex}");
+                Crashes.TrackError(ex);
+            }
             await NavigationService.NavigateAsync(ApplicationPageNames.WelcomeFlyoutDetailPage);
         }
 
         private async void MockDataLoader()
+        {
+            await LoadMockDataAsync();
+        }
+
+        private async Task LoadMockDataAsync()
         {
             // An id of 0 means no local user exists yet, so one is created on first run only.
             if (UserManagerService.GetAppUserId() == 0)

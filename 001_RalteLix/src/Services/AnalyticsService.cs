@@ -72,6 +72,7 @@ namespace RalteLix.Services
         private UserSummaryStatistics CalculateStats(List<VisitInstance> matches)
         {
             var stats = new UserSummaryStatistics();
+            matches = matches ?? new List<VisitInstance>();
 
             if (matches != null && matches.Count > 0)
             {

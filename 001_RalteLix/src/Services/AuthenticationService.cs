@@ -161,6 +161,8 @@ namespace RalteLix.Services
                 // factory builds a new client only when it sees a new token.
                 SessionManager.AuthToken = authResponse.AuthorisationToken;
 
+                IsAuthenticated = true;
+
                 return await SaveUser();
             }
 
@@ -176,6 +178,8 @@ namespace RalteLix.Services
                 CurrentUser = authResponse.User;
 
                 SessionManager.AuthToken = authResponse.AuthorisationToken;
+
+                IsAuthenticated = true;
 
                 return await SaveUser();
             }
@@ -221,6 +225,8 @@ namespace RalteLix.Services
                 CurrentUser = authResponse.User;
 
                 SessionManager.AuthToken = authResponse.AuthorisationToken;
+
+                IsAuthenticated = true;
 
                 // Success is reported once the token is stored, whatever SaveUser returns.
                 await SaveUser();

@@ -74,12 +74,13 @@ namespace RalteLix.Tests
             using var app = new AppSession();
             var bob = Member(app, "Bob Hart", "+447400123402");
             var ann = Member(app, "Ann Lee", "+447400123401", signedIn: true);
-            Contacts(app, ("Bobby", "07400 123402"), ("Carol", "07400 123499"));
+            Contacts(app, ("Bobby", "07400 123402"), ("Carol", "07400 123499"), ("Dave", "unknown"));
             app.Start();
 
             var screen = Open(app, "AddFriendsPage");
             Assert.Contains("Bob Hart", screen);
             Assert.Contains("Carol", screen);
+            Assert.DoesNotContain("Dave", screen);
 
             app.Host.FindAndTap("Follow");
             Assert.Equal(1, app.Resolve<IFollowsService>().FollowedByCount(bob.Id).Result);

@@ -53,20 +53,27 @@ namespace RalteLix.Services
 
                 foreach (Contact pc in phoneContacts)
                 {
-                    if (Device.RuntimePlatform == Device.iOS)
+                    try
                     {
-                        if (pc.Number == null)
-                            continue;
-                        // On iOS the stored number is taken from the third ':' segment, up to the
-                        // first ',', after the '='. A value in any other shape throws, and the
-                        // outer catch then returns null for the whole list.
-                        var numberParts = pc.Number.Split(':')[2].Split(',')[0].Split('=');
-                        pc.Number = numberParts[1];
-                    }
+                        if (Device.RuntimePlatform == Device.iOS)
+                        {
+                            if (pc.Number == null)
+                                continue;
+                            // On iOS the stored number is taken from the third ':' segment, up to the
+                            // first ',', after the '='. A value in any other shape throws, and that
+                            // contact's number is then cleared so it is skipped.
+                            var numberParts = pc.Number.Split(':')[2].Split(',')[0].Split('=');
+                            pc.Number = numberParts[1];
+                        }
 
-                    // Non-mobile or empty numbers become null here, so only mobile numbers are
-                    // sent to the server and matched.
-                    pc.Number = this.SanitizedNumber(pc.Number);
+                        // Non-mobile or empty numbers become null here, so only mobile numbers are
+                        // sent to the server and matched.
+                        pc.Number = this.SanitizedNumber(pc.Number);
+                    }
+                    catch (Exception)
+                    {
+                        pc.Number = null;
+                    }
                 }
 
                 // Distinct sends each number only once, even when several contacts share it.

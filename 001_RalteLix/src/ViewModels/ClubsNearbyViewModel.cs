@@ -81,6 +81,7 @@ namespace RalteLix.ViewModels
                                 Address = c.CurrentGround.Address,
                                 Position = new Xamarin.Forms.Maps.Position(c.CurrentGround.Latitude, c.CurrentGround.Longitude)
                             });
+                        IsLoading = false;
                     });
                 }
                 catch

@@ -52,6 +52,8 @@ namespace RalteLix.ViewModels
                 return;
             }
 
+            try
+            {
             await Task.Run(async () =>
             {
                 var editedPhotos = new List<Photo>();
@@ -116,6 +118,12 @@ namespace RalteLix.ViewModels
                     IsSaving = false;
                 });
             });
+            }
+            catch (Exception e)
+            {
+                Microsoft.AppCenter.Crashes.Crashes.TrackError(e);
+                IsSaving = false;
+            }
         }
 
         private void LoadMatchDetails()
@@ -184,7 +192,7 @@ namespace RalteLix.ViewModels
                 catch (Exception e)
                 {
                     Microsoft.AppCenter.Crashes.Crashes.TrackError(e);
-                    await NavigationService.GoBackAsync();
+                    Device.BeginInvokeOnMainThread(async () => await NavigationService.GoBackAsync());
                 }
 
 

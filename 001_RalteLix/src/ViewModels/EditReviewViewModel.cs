@@ -186,7 +186,7 @@ namespace RalteLix.ViewModels
                 catch (Exception e)
                 {
                     Microsoft.AppCenter.Crashes.Crashes.TrackError(e);
-                    await NavigationService.GoBackAsync();
+                    Device.BeginInvokeOnMainThread(async () => await NavigationService.GoBackAsync());
                 }
 
 

@@ -57,8 +57,8 @@ namespace RalteLix.ViewModels
 		}
 
 		/// <summary>
-		/// Only the synchronous start of the background task is inside the try; an exception thrown
-		/// inside Task.Run is not caught here, so IsLoading would stay true.
+		/// The outer try covers only the synchronous start of the background task; an exception thrown
+		/// inside Task.Run is caught there and clears IsLoading on the main thread.
 		/// </summary>
 		protected override void LoadData(bool forceRefresh)
 		{
@@ -68,6 +68,8 @@ namespace RalteLix.ViewModels
 
 				Task.Run(async () =>
 				{
+					try
+					{
 					// The service call and building the item view models run off the UI thread;
 					// the result is handed back through the main thread below.
 					var favourites = (await _favouritesService.GetFavourites()).Select(r => new FavouriteGroundViewModel(r, NavigationService)).ToObservableCollection();
@@ -82,6 +84,11 @@ namespace RalteLix.ViewModels
                         CanSort = favourites.Count > 0;
 						IsLoading = false;
 					});
+					}
+					catch (Exception)
+					{
+						Device.BeginInvokeOnMainThread(() => IsLoading = false);
+					}
 				});
 			}
 			catch (Exception)

@@ -170,7 +170,7 @@ namespace RalteLix.ViewModels
                         // the view.
                         Device.BeginInvokeOnMainThread(() =>
                         {
-                            foreach (var vm in items.Select(i => new FeedItemViewModel(Authentication, FeedSvc, Avatars, NavigationService, Messaging, i)).ToList())
+                            foreach (var vm in items?.Select(i => new FeedItemViewModel(Authentication, FeedSvc, Avatars, NavigationService, Messaging, i)).ToList() ?? new List<FeedItemViewModel>())
                             {
                                 Loader.Result.Add(vm);
                             }

@@ -131,11 +131,10 @@ namespace RalteLix.ViewModels
                         BadgeUri = new Uri(g.Clubs.Union(g.HistoryClubs).First().BadgeUri),
                         GroundId = g.Id,
                         GroundIsActive = g.IsActive,
-                    });
+                    }).ToList();
 
                     // Results is bound to the UI, so it is set on the main thread. The projection
-                    // is lazy: ToObservableCollection and Count() each run it again, building a
-                    // second set of summary objects.
+                    // is built once above, inside the try.
                     Device.BeginInvokeOnMainThread(() =>
                     {
                         Results = grounds.ToObservableCollection();
@@ -165,15 +164,24 @@ namespace RalteLix.ViewModels
         }
 
         /// <summary>
-        /// Commits every pending visit change in one call. IsDirty and IsSaving are reset only
-        /// after a successful commit; a failure leaves IsSaving true.
+        /// Commits every pending visit change in one call. IsDirty is reset only after a
+        /// successful commit; on a failure the error is reported and IsSaving is reset.
         /// </summary>
         private async Task SaveChanges()
         {
             IsSaving = true;
             await Task.Run(async () =>
             {
-                await Visits.BatchCommit();
+                try
+                {
+                    await Visits.BatchCommit();
+                }
+                catch (Exception ex)
+                {
+                    Microsoft.AppCenter.Crashes.Crashes.TrackError(ex);
+                    Device.BeginInvokeOnMainThread(() => this.IsSaving = false);
+                    return;
+                }
                 Device.BeginInvokeOnMainThread(() =>
                 {
                     this.IsDirty = false;

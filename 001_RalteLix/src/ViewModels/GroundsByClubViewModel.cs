@@ -88,7 +88,7 @@ namespace RalteLix.ViewModels
             try
             {
                 // The try around Task.Run catches only errors raised while starting the task. A
-                // failure inside the task is not caught here, so IsLoading stays true.
+                // failure inside the task is handled by the continuation, which clears IsLoading.
                 IsLoading = true;
 
                 Task.Run(async () => {
@@ -104,7 +104,11 @@ namespace RalteLix.ViewModels
                         Grounds = groundGroups;
                         IsLoading = false;
                     });
-                });
+                }).ContinueWith(t =>
+                {
+                    var error = t.Exception;
+                    Device.BeginInvokeOnMainThread(() => { IsLoading = false; });
+                }, TaskContinuationOptions.OnlyOnFaulted);
             }
             catch (Exception)
             {
@@ -113,22 +117,29 @@ namespace RalteLix.ViewModels
         }
 
         /// <summary>
-        /// Commits every pending visit change in one call. IsDirty and IsSaving are reset only
-        /// after a successful commit; a failure leaves IsSaving true.
+        /// Commits every pending visit change in one call. IsDirty is reset only after a
+        /// successful commit; a failure resets IsSaving and keeps IsDirty.
         /// </summary>
         private async Task SaveChanges()
         {
             IsSaving = true;
-            await Task.Run(async () =>
+            try
             {
-                await Visits.BatchCommit();
-                Device.BeginInvokeOnMainThread(() =>
+                await Task.Run(async () =>
                 {
-                    this.IsDirty = false;
-                    this.IsSaving = false;
-                    ToastSvc.RaiseSuccess("Your grounds have been updated", "", async () => { await SwitchToProfile(); });
+                    await Visits.BatchCommit();
+                    Device.BeginInvokeOnMainThread(() =>
+                    {
+                        this.IsDirty = false;
+                        this.IsSaving = false;
+                        ToastSvc.RaiseSuccess("Your grounds have been updated", "", async () => { await SwitchToProfile(); });
+                    });
                 });
-            });
+            }
+            catch (Exception)
+            {
+                Device.BeginInvokeOnMainThread(() => { this.IsSaving = false; });
+            }
         }
 
         private async Task SwitchToProfile()

@@ -146,6 +146,27 @@ namespace RalteLix.Tests
         }
 
         [Fact]
+        public void RegisterShowsOnlyTheLatestRefusal()
+        {
+            using var app = NewApp();
+            app.Register("Bob", "bob@example.com", storeAsSignedIn: false, telephone: "+447700900123");
+            app.Start();
+            app.Host.FindAndTap("Create account");
+            app.Host.Type("Name", "Cat");
+            app.Host.Type("Email address", "cat@example.com");
+            app.Host.Type("Phone number (optional)", "07700 900123");
+            app.Host.FindAndTap("Create account");
+            Assert.Contains("Phone number in use", ScreenShowing(app, "Phone number in use"));
+
+            app.Host.Type("Email address", "bob@example.com");
+            app.Host.Type("Phone number (optional)", "07700 900456");
+            app.Host.FindAndTap("Create account");
+            var screen = ScreenShowing(app, "Email in use");
+            Assert.Contains("Email in use", screen);
+            Assert.DoesNotContain("Phone number in use", screen);
+        }
+
+        [Fact]
         public void StaleTokenSignsTheUserOut()
         {
             using var app = NewApp();

@@ -114,12 +114,14 @@ namespace RalteLix.ViewModels.Onboarding
         }
 
         /// <summary>
-        /// IsBusy is set before validation and cleared on two paths: in the else branch when the
-        /// fields are invalid, or on the main thread after a server response is handled.
+        /// IsBusy is set before validation and cleared on three paths: in the else branch when the
+        /// fields are invalid, on the main thread after a server response is handled, or on the
+        /// main thread when the registration call throws.
         /// </summary>
         private async Task CreateAccountClicked()
         {
             IsBusy = true;
+            ShowErrorMessageTelephone = false;
 
             if (IsValid())
             {
@@ -195,6 +197,7 @@ namespace RalteLix.ViewModels.Onboarding
                     catch (Exception ex)
                     {
                         Microsoft.AppCenter.Crashes.Crashes.TrackError(ex);
+                        Device.BeginInvokeOnMainThread(() => IsBusy = false);
                     }
                 });
             }

@@ -84,6 +84,7 @@ namespace RalteLix.ViewModels.Onboarding
 
                     await Device.InvokeOnMainThreadAsync(() =>
                     {
+                        if (seasons != null)
                         foreach (var season in seasons)
                         {
                             SeasonViewModel seasonViewModel = new SeasonViewModel(season);
@@ -98,6 +99,7 @@ namespace RalteLix.ViewModels.Onboarding
                 catch (Exception e)
                 {
                     Crashes.TrackError(e);
+                    await Device.InvokeOnMainThreadAsync(() => IsLoading = false);
                 }
             });
         }

@@ -370,9 +370,9 @@ namespace RalteLix.ViewModels.Partials
                 
                 foreach (var file in files)
                 {
-                    // The stream is kept open and rewound because ImageSource.FromStream calls its
-                    // factory later and reads from the current position; RawImageData takes its
-                    // own byte copy for saving.
+                    // ImageSource.FromStream may call its factory on every load, so each call gets
+                    // a fresh stream over the copied bytes; RawImageData takes its own byte copy
+                    // for saving.
                     MemoryStream msFile = new MemoryStream();
                     file.GetStream().CopyTo(msFile);
                     msFile.Position = 0;
@@ -380,7 +380,7 @@ namespace RalteLix.ViewModels.Partials
                     PhotoPlaceholderViewModel photoPlaceholder = new PhotoPlaceholderViewModel()
                     {
                         Type = PhotoPlaceholderType.Display,
-                        Photo = ImageSource.FromStream(() => msFile),
+                        Photo = ImageSource.FromStream(() => new MemoryStream(msFile.ToArray())),
                         RawImageData = msFile.ToArray()
                         
                     };

@@ -42,7 +42,7 @@ namespace RalteLix.ViewModels.Partials
                     Task.Run(async () =>
                     {
                         var v = await Visits.Visits(false);
-                        var visitLookup = v.Where(v_innerloop => v_innerloop.VisitType == (int)VisitSummaryType.ToGround).ToDictionary(v_innerloop => v_innerloop.GetHashCode());
+                        var visitLookup = v.Where(v_innerloop => v_innerloop.VisitType == (int)VisitSummaryType.ToGround).ToDictionary(v_innerloop => v_innerloop.GroundId);
 
                         Device.BeginInvokeOnMainThread(
                             delegate

@@ -36,10 +36,10 @@ namespace RalteLix.ViewModels.Partials
             SeasonStats s,
             INavigationService navigation)
         {
-            // The season counts as current from 1 August of its start year, local time, onwards.
+            // The season counts as current from 1 August of its start year, local time, until 1 August of the next year.
             // For example, a season starting in 2023 is current from 2023-08-01.
             var seasonStartDate = new DateTime(s.Season.StartYear, 8, 1);
-            IsCurrentSeason = DateTime.Now >= seasonStartDate;
+            IsCurrentSeason = DateTime.Now >= seasonStartDate && DateTime.Now < seasonStartDate.AddYears(1);
             _userId = userId;
             _navigation = navigation;
             MatchHistory = s?.MatchesPerMonth;
@@ -113,14 +113,14 @@ namespace RalteLix.ViewModels.Partials
 
             // Rank is 1-based and follows the order the items arrive in, so the first item gets
             // rank 1.
-            TopClubs = s.TopViewedClubs.Items
+            TopClubs = s.TopViewedClubs?.Items?
                                         .Select((vc, i) => new ViewedClub
                                                             {
                                                                 Count = vc.Count,
                                                                 Item = vc.Item,
                                                                 Rank = i + 1
                                                             })
-                                        .ToList();
+                                        .ToList() ?? new List<ViewedClub>();
 
             ShowTopClubsStatsSection = s.TopViewedClubs != null && s.TopViewedClubs.ItemsTotal > 0;
 

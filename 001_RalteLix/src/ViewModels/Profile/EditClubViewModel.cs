@@ -61,8 +61,17 @@ namespace RalteLix.ViewModels.Profile
         private async Task LeaveClubClicked()
         {
             IsBusy = true;
-            await Authentication.LeaveClub();
-            await Authentication.SaveUser();
+            try
+            {
+                await Authentication.LeaveClub();
+                await Authentication.SaveUser();
+            }
+            catch (Exception ex)
+            {
+                Microsoft.AppCenter.Crashes.Crashes.TrackError(ex);
+                Device.BeginInvokeOnMainThread(() => IsBusy = false);
+                return;
+            }
             Analytics.TrackEvent("Left a club");
 
             // Navigation and IsBusy feed the UI, so they are switched back to the main thread

@@ -170,10 +170,15 @@ namespace RalteLix.ViewModels.Profile
                 }
                 catch (Exception ex)
                 {
-                    // This path clears IsBusy from the worker thread. Unlike the other branches,
-                    // it does not marshal to the main thread, and it shows no error to the user.
-                    IsBusy = false;
+                    // Like the other branches, this path updates the bound state on the main
+                    // thread and shows an error so the user can try again.
                     Microsoft.AppCenter.Crashes.Crashes.TrackError(ex);
+                    Device.BeginInvokeOnMainThread(() =>
+                    {
+                        IsBusy = false;
+                        ErrorMessage = "The code could not be checked. Please try again";
+                        ShowError = true;
+                    });
                 }
             });
         }

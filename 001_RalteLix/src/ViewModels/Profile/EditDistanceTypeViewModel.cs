@@ -128,6 +128,7 @@ namespace RalteLix.ViewModels.Profile
             // Exactly one flag is ever set here: any stored value other than Miles shows as
             // kilometres.
             IsKilometers = !IsMiles;
+            IsBusy = false;
         }
 
         private async Task Save()

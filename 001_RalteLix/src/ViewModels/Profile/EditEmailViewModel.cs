@@ -140,9 +140,12 @@ namespace RalteLix.ViewModels.Profile
                 catch (Exception)
                 {
                     // Reached when ChangeEmail itself throws. The error is shown but not reported.
-                    ErrorMessage = "Unexpected error. Please try again";
-                    ShowError = true;
-                    IsBusy = false;
+                    Device.BeginInvokeOnMainThread(() =>
+                    {
+                        ErrorMessage = "Unexpected error. Please try again";
+                        ShowError = true;
+                        IsBusy = false;
+                    });
                 }
             });
         }

@@ -74,9 +74,8 @@ namespace RalteLix.ViewModels.Profile
             {
                 await CrossMedia.Current.Initialize();
 
-                // This check applies to gallery picks too, so a device without a working camera
-                // can't pick from the library either.
-                if (!CrossMedia.Current.IsCameraAvailable || !CrossMedia.Current.IsTakePhotoSupported)
+                // This check applies only to camera captures; gallery picks don't need a camera.
+                if (action == "Camera" && (!CrossMedia.Current.IsCameraAvailable || !CrossMedia.Current.IsTakePhotoSupported))
                 {
                     return;
                 }
@@ -268,16 +267,29 @@ namespace RalteLix.ViewModels.Profile
 
             Task.Run(async () =>
             {
-                var user = await Authentication.GetUser();
-                Device.BeginInvokeOnMainThread(() =>
+                try
                 {
-                    AvatarId = user.AvatarId;
-                    RaisePropertyChanged(nameof(MyLargePhoto));
-                    MyPhoto = Avatars.ProfileImageIfEditing(AvatarId);
+                    var user = await Authentication.GetUser();
+                    if (user == null)
+                    {
+                        Device.BeginInvokeOnMainThread(() => IsLoading = false);
+                        return;
+                    }
+                    Device.BeginInvokeOnMainThread(() =>
+                    {
+                        AvatarId = user.AvatarId;
+                        RaisePropertyChanged(nameof(MyLargePhoto));
+                        MyPhoto = Avatars.ProfileImageIfEditing(AvatarId);
 
-                    IsLoading = false;
-                    IsDirty = false;
-                });
+                        IsLoading = false;
+                        IsDirty = false;
+                    });
+                }
+                catch (Exception ex)
+                {
+                    Crashes.TrackError(ex);
+                    Device.BeginInvokeOnMainThread(() => IsLoading = false);
+                }
             });
         }
     }

@@ -442,7 +442,11 @@ namespace RalteLix.ViewModels.Profile
             if (parameters.GetNavigationMode() == NavigationMode.New)
             {
                 // Not awaited, so navigation carries on while the load runs.
-                LoadData(showIsLoading: true);
+                LoadData(showIsLoading: true).ContinueWith(t =>
+                {
+                    IsLoading = false;
+                    Crashes.TrackError(t.Exception);
+                }, System.Threading.CancellationToken.None, TaskContinuationOptions.OnlyOnFaulted, TaskScheduler.FromCurrentSynchronizationContext());
             }
 
             if (parameters.GetNavigationMode() == NavigationMode.Back)

@@ -142,9 +142,9 @@ namespace RalteLix.ViewModels.Profile
                 }
                 catch (Exception e)
                 {
-                    // Set from the background thread. No error text is shown, so a failed call
+                    // Cleared on the main thread. No error text is shown, so a failed call
                     // only clears the busy state.
-                    IsBusy = false;
+                    Device.BeginInvokeOnMainThread(() => IsBusy = false);
                     Crashes.TrackError(e);
                 }
             });

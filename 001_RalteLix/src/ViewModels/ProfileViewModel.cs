@@ -1061,6 +1061,7 @@ namespace RalteLix.ViewModels
                 catch (Exception ex)
                 {
                     Microsoft.AppCenter.Crashes.Crashes.TrackError(ex, new Dictionary<string, string> { ["UserId"] = UserId.ToString() });
+                    Device.BeginInvokeOnMainThread(() => IsLoading = false);
                 }
             });
 

@@ -152,8 +152,10 @@ namespace RalteLix.ViewModels
                 await ShowReviewOptions(m.Sender as ReviewItemViewModel);
             });
 
-            // Added on every arrival while only back navigation clears the list, so repeated
-            // returns can stack handlers and reload more than once per message.
+            // Earlier change subscriptions are removed before adding a new one, so repeated
+            // returns do not stack handlers.
+            _subscriptions.ForEach(s => { Messaging.Unsubscribe(s); });
+            _subscriptions.Clear();
             _subscriptions.Add(Messaging.Subscribe<ReviewsChangedMessage>(mvm =>
             {
                 // Both sides may be null, so on a user or season screen a message without a ground
@@ -231,7 +233,11 @@ namespace RalteLix.ViewModels
                     ApplySort(SortOrder);
                     IsLoading = false;
                 });
-            });
+            }).ContinueWith(t =>
+            {
+                var error = t.Exception;
+                Device.BeginInvokeOnMainThread(() => IsLoading = false);
+            }, TaskContinuationOptions.OnlyOnFaulted);
         }
 
         public ICommand ReviewOptionsClickedCommand { get; }

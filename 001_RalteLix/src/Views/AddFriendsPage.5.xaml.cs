@@ -56,9 +56,8 @@ namespace RalteLix.Views
             }
             else
             {
-                // The view model's Contacts are restored only while the source is a
-                // List<ContactViewModel>.
-                if (contactsList?.ItemsSource is List<ContactViewModel>)
+                // The view model's Contacts are restored whenever the search box is empty.
+                if (contactsList != null)
                 {
                     ContactsViewModel view = BindingContext as ContactsViewModel;
                     contactsList.ItemsSource = view.Contacts;

@@ -2,6 +2,7 @@ using RalteLix.Helpers;
 using RalteLix.ViewModels;
 using Syncfusion.SfRating.XForms;
 using Syncfusion.XForms.PopupLayout;
+using Xamarin.CommunityToolkit.Converters;
 using Xamarin.CommunityToolkit.UI.Views;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -62,9 +63,9 @@ namespace RalteLix.Views
             rating.SetBinding(SfRating.ValueProperty, nameof(GroundOverviewViewModel.Rating));
 
             var noReviewsLayout = new StackLayout();
-            // Shares HasReviews with reviewsLayout, so both layouts are shown or hidden together;
-            // neither binding inverts the value.
-            noReviewsLayout.SetBinding(VisualElement.IsVisibleProperty, nameof(GroundOverviewViewModel.HasReviews));
+            // Shares HasReviews with reviewsLayout, but this binding inverts the value, so only
+            // one of the two layouts is shown at a time.
+            noReviewsLayout.SetBinding(VisualElement.IsVisibleProperty, nameof(GroundOverviewViewModel.HasReviews), BindingMode.Default, new InvertedBoolConverter());
 
             var addReviewButton = new Button();
             addReviewButton.SetBinding(Button.CommandProperty, nameof(GroundOverviewViewModel.AddReviewClickedCommand));

@@ -28,18 +28,18 @@ namespace RalteLix.Views
                 grid.RowDefinitions.Add(new RowDefinition { Height = GetRowHeight() });
                 grid.RowDefinitions.Add(new RowDefinition { Height = GetRowHeight() });
 
-                var leftImage = CreateImage("LeftVertical.Uri", 1);
+                var leftImage = CreateImage("LeftVertical.Uri", 0);
                 grid.Children.Add(leftImage);
 
                 // The tag is added after its image so it draws on top of it. With VerticalOptions
                 // End over a two-row span, it sits at the image's bottom edge.
-                var leftOwner = CreateOwnerTag("LeftVertical", 1);
+                var leftOwner = CreateOwnerTag("LeftVertical", 0);
                 grid.Children.Add(leftOwner);
 
-                var rightImage = CreateImage("RightVertical.Uri", 0);
+                var rightImage = CreateImage("RightVertical.Uri", 1);
                 grid.Children.Add(rightImage);
 
-                var rightOwner = CreateOwnerTag("RightVertical", 0);
+                var rightOwner = CreateOwnerTag("RightVertical", 1);
                 grid.Children.Add(rightOwner);
 
                 return grid;

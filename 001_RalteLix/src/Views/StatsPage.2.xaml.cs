@@ -36,7 +36,7 @@ namespace RalteLix.Views
                 root.Scale = scale;
 
                 // With an 800 high screen, the threshold is 800 / 2.5 = 320.
-                if (_currentScaleY * scale < Device.Info.ScaledScreenSize.Height / 2.5)
+                if (Device.Info.ScaledScreenSize.Height / (_currentScaleY * scale) < Device.Info.ScaledScreenSize.Height / 2.5)
                 {
                     root.LayoutTo(
                         new Rectangle(

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Net;
 using System.Net.Http;
@@ -536,9 +537,8 @@ namespace RalteLix.Common.Communication
 
         public async Task<IEnumerable<Club>> ClubSearch(string searchFilter, int skip, int take)
         {
-            // searchFilter is not escaped, unlike SearchGrounds and ContactSearch; spaces or '&'
-            // in it will alter the query.
-            var uri = new Uri(string.Format(ApiBaseUri + "clubs/search?searchFilter={0}&skip={1}&take={2}", searchFilter, skip, take));
+            // searchFilter is URL-encoded, as in SearchGrounds and ContactSearch.
+            var uri = new Uri(string.Format(ApiBaseUri + "clubs/search?searchFilter={0}&skip={1}&take={2}", WebUtility.UrlEncode(searchFilter), skip, take));
             return await GetEntity<IEnumerable<Club>>(uri).ConfigureAwait(false);
         }
 
@@ -628,9 +628,9 @@ namespace RalteLix.Common.Communication
         }
         public async Task<IEnumerable<Club>> ClubsNearby(double latitude, double longitude, int skip, int take)
         {
-            // double.ToString uses the current culture, so on a comma-decimal locale 51.5 is sent
-            // as "51,5"; the server must cope with that.
-            var uri = new Uri(string.Format(ApiBaseUri + "clubs/clubsnearby?latitude={0}&longitude={1}&skip={2}&take={3}", WebUtility.UrlEncode(latitude.ToString()), WebUtility.UrlEncode(longitude.ToString()), skip,take));
+            // Coordinates are formatted with the invariant culture, so 51.5 is always sent
+            // as "51.5".
+            var uri = new Uri(string.Format(ApiBaseUri + "clubs/clubsnearby?latitude={0}&longitude={1}&skip={2}&take={3}", WebUtility.UrlEncode(latitude.ToString(CultureInfo.InvariantCulture)), WebUtility.UrlEncode(longitude.ToString(CultureInfo.InvariantCulture)), skip,take));
             return await GetEntity<IEnumerable<Club>>(uri).ConfigureAwait(false);
         }
 

@@ -212,7 +212,8 @@ namespace RalteLix.ViewModels.Partials
 
                 foreach (var file in files)
                 {
-                    // The stream stays open for ImageSource.FromStream, which reads it later.
+                    // ImageSource.FromStream may call its factory on every load, so each call gets
+                    // a fresh stream over the copied bytes.
                     var msFile = new MemoryStream();
                     file.GetStream().CopyTo(msFile);
                     msFile.Position = 0;
@@ -220,7 +221,7 @@ namespace RalteLix.ViewModels.Partials
                     Photos.Add(new PhotoPlaceholderViewModel
                     {
                         Type = PhotoPlaceholderType.Display,
-                        Photo = ImageSource.FromStream(() => msFile),
+                        Photo = ImageSource.FromStream(() => new MemoryStream(msFile.ToArray())),
                         RawImageData = msFile.ToArray()
                     });
                 }

@@ -106,14 +106,13 @@ namespace RalteLix.ViewModels.Profile
                     return;
                 }
                 IsMyPhotoDirty = true;
-                // The bytes are copied once for upload. The same stream is rewound and kept open
-                // for the preview, since ImageSource may call the factory after this method
-                // returns.
+                // The bytes are copied once for upload. ImageSource may call the factory on every
+                // load, so each call gets a fresh stream over those bytes.
                 var byteStream = new MemoryStream();
                 selectedPhoto.GetStream().CopyTo(byteStream);
                 avatarImage = byteStream.ToArray();
                 byteStream.Position = 0;
-                MyPhoto = ImageSource.FromStream(() => byteStream);
+                MyPhoto = ImageSource.FromStream(() => new MemoryStream(byteStream.ToArray()));
                 IsDirty = true;
                 CanSave = true;
             }

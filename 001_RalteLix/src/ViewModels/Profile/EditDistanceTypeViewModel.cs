@@ -189,9 +189,12 @@ namespace RalteLix.ViewModels.Profile
                 }
                 catch (Exception)
                 {
-                    ErrorMessage = "Unexpected error. Please try again";
-                    ShowError = true;
-                    IsBusy = false;
+                    Device.BeginInvokeOnMainThread(() =>
+                    {
+                        ErrorMessage = "Unexpected error. Please try again";
+                        ShowError = true;
+                        IsBusy = false;
+                    });
                 }
             });
         }

@@ -119,9 +119,12 @@ namespace RalteLix.ViewModels.Profile
                 catch (Exception)
                 {
                     // Reached when ChangeName itself throws. The error is shown but not reported.
-                    ErrorMessage = "Unexpected error. Please try again";
-                    ShowError = true;
-                    IsBusy = false;
+                    Device.BeginInvokeOnMainThread(() =>
+                    {
+                        ErrorMessage = "Unexpected error. Please try again";
+                        ShowError = true;
+                        IsBusy = false;
+                    });
                 }
             });
         }

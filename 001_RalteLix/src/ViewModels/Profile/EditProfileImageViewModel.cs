@@ -235,12 +235,14 @@ namespace RalteLix.ViewModels.Profile
                 }
                 catch (Exception e2)
                 {
-                    // This handler sets bound properties from the worker thread and, unlike the
-                    // inner handler, doesn't report the error to Crashes.
-                    ErrorMessage = "Unexpected error. Please try again";
-                    ShowError = true;
-                    IsBusy = false;
-                    IsSaving = false;
+                    // Unlike the inner handler, this one doesn't report the error to Crashes.
+                    Device.BeginInvokeOnMainThread(() =>
+                    {
+                        ErrorMessage = "Unexpected error. Please try again";
+                        ShowError = true;
+                        IsBusy = false;
+                        IsSaving = false;
+                    });
                 }
             });
         }

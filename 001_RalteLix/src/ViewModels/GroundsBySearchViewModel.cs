@@ -95,16 +95,23 @@ namespace RalteLix.ViewModels
         private async Task SaveChanges()
         {
             IsSaving = true;
-            await Task.Run(async () =>
+            try
             {
-                await Visits.BatchCommit();
-                Device.BeginInvokeOnMainThread(() =>
+                await Task.Run(async () =>
                 {
-                    this.IsDirty = false;
-                    this.IsSaving = false;
-                    ToastSvc.RaiseSuccess("Your grounds have been updated", "", async () => { await SwitchToProfile(); });
+                    await Visits.BatchCommit();
+                    Device.BeginInvokeOnMainThread(() =>
+                    {
+                        this.IsDirty = false;
+                        this.IsSaving = false;
+                        ToastSvc.RaiseSuccess("Your grounds have been updated", "", async () => { await SwitchToProfile(); });
+                    });
                 });
-            });
+            }
+            catch (Exception)
+            {
+                Device.BeginInvokeOnMainThread(() => { this.IsSaving = false; });
+            }
         }
 
         private async Task SwitchToProfile()

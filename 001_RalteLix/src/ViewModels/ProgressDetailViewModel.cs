@@ -135,7 +135,14 @@ namespace RalteLix.ViewModels
         private async Task SaveClicked()
         {
             IsSaving = true;
-            await Visits.BatchCommit();
+            try
+            {
+                await Visits.BatchCommit();
+            }
+            catch (Exception ex)
+            {
+                Microsoft.AppCenter.Crashes.Crashes.TrackError(ex);
+            }
             IsDirty = Visits.IsDirty();
             IsSaving = false;
         }

@@ -33,7 +33,7 @@ namespace RalteLix.Views
         {
             var boolInversionConverter = new BoolInversionConverter();
             var activeContactTemplate = new DataTemplate(LoadDataTemplate);
-            var contactTemplate = new DataTemplate(new be { parentValues = new object[] { this }, root = this }.LoadDataTemplate);
+            var contactTemplate = new DataTemplate(new ContactTemplate { parentValues = new object[] { this }, root = this }.LoadDataTemplate);
             var templateSelector = new ContactTemplateSelector
             {
                 RichTemplate = activeContactTemplate,

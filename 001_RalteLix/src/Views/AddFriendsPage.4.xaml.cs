@@ -8,7 +8,7 @@ namespace RalteLix.Views {
     
     
     public partial class AddFriendsPage : global::Xamarin.Forms.ContentPage {
-        private sealed partial class be {
+        private sealed partial class ContactTemplate {
             internal object LoadDataTemplate() {
                 var grid = new Grid {
                     Padding = new Thickness(20, 15, 20, 15),

@@ -21,6 +21,6 @@ namespace RalteLix.Views
 
         private CollectionView contactsList;
 
-        private sealed partial class be { internal object[] parentValues; internal AddFriendsPage root; }
+        private sealed partial class ContactTemplate { internal object[] parentValues; internal AddFriendsPage root; }
     }
 }

@@ -20,7 +20,7 @@ namespace RalteLix.Views
             Photos.ItemTemplate = new PhotoPlaceholderTemplateSelector
             {
                 AddPhotoTemplate = LoadDataTemplate(),
-                ShowPhotoTemplate = new DataTemplate(new bg { root = this }.LoadDataTemplate)
+                ShowPhotoTemplate = new DataTemplate(new ShowPhotoTemplate { root = this }.LoadDataTemplate)
             };
             base.OnBindingContextChanged();
         }

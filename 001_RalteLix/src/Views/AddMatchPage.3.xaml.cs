@@ -7,7 +7,7 @@ using Xamarin.Forms.Xaml;
 
 public partial class AddMatchPage : ContentPage
 {
-	private sealed partial class bg
+	private sealed partial class ShowPhotoTemplate
 	{
 		internal AddMatchPage root;
 

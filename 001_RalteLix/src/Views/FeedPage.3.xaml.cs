@@ -10,7 +10,7 @@ namespace RalteLix.Views
 {
 	public partial class FeedPage : ContentPage, IHasCollectionView
 	{
-		private sealed partial class br
+		private sealed partial class JoinedTemplate
 		{
 			/// <summary>
 			/// This builds one feed entry per call, stacking header, counters and actions. Every

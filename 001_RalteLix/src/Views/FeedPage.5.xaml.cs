@@ -10,7 +10,7 @@ namespace RalteLix.Views
 {
     public partial class FeedPage : ContentPage, IHasCollectionView
     {
-        private sealed partial class bt
+        private sealed partial class VisitedTemplate
         {
             /// <summary>
             /// Builds the visual tree for one feed entry in code. Every binding path is relative to

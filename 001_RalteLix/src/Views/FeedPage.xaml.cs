@@ -29,8 +29,8 @@ namespace RalteLix.Views
             collection.ItemTemplate = new FeedItemTemplateSelector
             {
                 StatusUpdateTemplate = new DataTemplate(() => new ContentView().LoadFromXaml(CellXaml)),
-                VisitedTemplate = new DataTemplate(new bt { parentValues = page }.LoadDataTemplate),
-                JoinedTemplate = new DataTemplate(new br { parentValues = page }.LoadDataTemplate),
+                VisitedTemplate = new DataTemplate(new VisitedTemplate { parentValues = page }.LoadDataTemplate),
+                JoinedTemplate = new DataTemplate(new JoinedTemplate { parentValues = page }.LoadDataTemplate),
                 MatchTemplate = (DataTemplate)Resources["MatchItemTemplate"],
                 AdvertTemplate = new DataTemplate(() => LoadDataTemplate),
                 DonateTemplate = (DataTemplate)Resources["AdvertItemTemplate"],
@@ -41,8 +41,8 @@ namespace RalteLix.Views
         }
 
         // The elements whose resources the code-built templates look up first.
-        private sealed partial class br { internal object[] parentValues; }
-        private sealed partial class bt { internal object[] parentValues; }
+        private sealed partial class JoinedTemplate { internal object[] parentValues; }
+        private sealed partial class VisitedTemplate { internal object[] parentValues; }
 
         #endregion
 

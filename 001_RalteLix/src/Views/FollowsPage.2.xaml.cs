@@ -31,7 +31,7 @@ namespace RalteLix.Views
 
             Resources.Add("bc", boolInversionConverter);
 
-            var templateLoader = new cb();
+            var templateLoader = new ActiveContactTemplate();
             templateLoader.parentValues = new object[] { activeContactTemplate, this };
             templateLoader.root = this;
             ((global::Xamarin.Forms.Internals.IDataTemplate)activeContactTemplate).LoadTemplate = templateLoader.LoadDataTemplate;

@@ -9,7 +9,7 @@ namespace RalteLix.Views {
     
     public partial class FollowsPage : ContentPage {
         
-        private sealed partial class cb {
+        private sealed partial class ActiveContactTemplate {
             
             /// <summary>
             /// Builds one row of the followed-people list; every binding resolves against the row's

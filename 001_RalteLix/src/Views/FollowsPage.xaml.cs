@@ -19,6 +19,6 @@ namespace RalteLix.Views
             NavigationPage.SetHasNavigationBar(this, false);
         }
 
-        private sealed partial class cb { internal object[] parentValues; internal FollowsPage root; }
+        private sealed partial class ActiveContactTemplate { internal object[] parentValues; internal FollowsPage root; }
     }
 }

@@ -9,7 +9,7 @@ namespace RalteLix.Views {
     /// RankingPage
     /// </summary>
     public partial class RankingPage : ContentPage {
-        private sealed partial class dg {
+        private sealed partial class ClubMeTemplate {
             internal object LoadDataTemplate() {
                 var grid = new Grid {
                     Padding = new Thickness(20, 15, 20, 15),

@@ -7,7 +7,7 @@ namespace RalteLix.Views;
 
 public partial class RankingPage : ContentPage
 {
-    private sealed partial class dh
+    private sealed partial class ClubFriendTemplate
     {
         /// <summary>
         /// Builds the row template for the ranking list: a ViewCell whose Grid is bound to the

@@ -12,7 +12,7 @@ namespace RalteLix.Views
 {
     public partial class RankingPage : ContentPage
     {
-		private sealed partial class dj {
+		private sealed partial class RankedPersonHighlightedTemplate {
 			internal object LoadDataTemplate()
 			{
 				var rowGrid = new Grid

@@ -15,9 +15,9 @@ namespace RalteLix.Views
 
             // The row templates are built in code (RankingPage.cs, .4, .6, .8): each fills its
             // placeholder DataTemplate, which the selectors already hold.
-            LoadTemplate("ClubMeTemplate", new dg { parentValues = new object[] { this }, root = this }.LoadDataTemplate);
-            LoadTemplate("ClubFriendTemplate", new dh { parentValues = new object[] { this }, root = this }.LoadDataTemplate);
-            LoadTemplate("RankedPersonHighlightedTemplate", new dj { parentValues = new object[] { this }, root = this }.LoadDataTemplate);
+            LoadTemplate("ClubMeTemplate", new ClubMeTemplate { parentValues = new object[] { this }, root = this }.LoadDataTemplate);
+            LoadTemplate("ClubFriendTemplate", new ClubFriendTemplate { parentValues = new object[] { this }, root = this }.LoadDataTemplate);
+            LoadTemplate("RankedPersonHighlightedTemplate", new RankedPersonHighlightedTemplate { parentValues = new object[] { this }, root = this }.LoadDataTemplate);
             LoadTemplate("RankedSeperatorTemplate", new RankingRowTemplate { parentValues = new object[] { this }, root = this }.LoadDataTemplate);
         }
 
@@ -26,8 +26,8 @@ namespace RalteLix.Views
             ((IDataTemplate)Resources[key]).LoadTemplate = load;
         }
 
-        private sealed partial class dg { internal object[] parentValues; internal RankingPage root; }
-        private sealed partial class dh { internal object[] parentValues; internal RankingPage root; }
-        private sealed partial class dj { internal object[] parentValues; internal RankingPage root; }
+        private sealed partial class ClubMeTemplate { internal object[] parentValues; internal RankingPage root; }
+        private sealed partial class ClubFriendTemplate { internal object[] parentValues; internal RankingPage root; }
+        private sealed partial class RankedPersonHighlightedTemplate { internal object[] parentValues; internal RankingPage root; }
     }
 }

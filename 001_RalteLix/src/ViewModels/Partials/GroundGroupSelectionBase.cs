@@ -47,7 +47,7 @@ namespace RalteLix.ViewModels.Partials
                         var v = await Visits.Visits(false);
                         // Only ground visits are kept, keyed by each visit's hash code;
                         // ToDictionary throws if two of them give the same hash.
-                        var visitLookup = v.Where(v_innerloop => v_innerloop.VisitType == (int)VisitSummaryType.ToGround).ToDictionary(v_innerloop => v_innerloop.GetHashCode());
+                        var visitLookup = v.Where(visit => visit.VisitType == (int)VisitSummaryType.ToGround).ToDictionary(visit => visit.GetHashCode());
 
                         Device.BeginInvokeOnMainThread(
                             delegate
@@ -55,29 +55,29 @@ namespace RalteLix.ViewModels.Partials
                                 EvaluateIfDirty();
                                 foreach (var g in Grounds)
                                 {
-                                    foreach (var g_loop in g)
+                                    foreach (var row in g)
                                     {
-                                        g_loop.SuppressMessages = true;
+                                        row.SuppressMessages = true;
                                         // The row is turned into a compact ground visit so that
                                         // its hash can be matched against the keys above.
-                                        var targetHash = g_loop.ToVisitCompact((int)VisitSummaryType.ToGround).GetHashCode();
+                                        var targetHash = row.ToVisitCompact((int)VisitSummaryType.ToGround).GetHashCode();
                                         // A row counts as visited if the visit is saved or is a
                                         // pending addition, but a pending removal overrides both.
                                         // For example, saved plus pending removal gives false, and
                                         // unsaved plus pending addition gives true.
-                                        g_loop.VisitedMatch = (visitLookup.ContainsKey(targetHash) || Visits.GetPendingAdditions().ContainsKey(targetHash)) && !Visits.GetPendingRemovals().ContainsKey(targetHash);
+                                        row.VisitedMatch = (visitLookup.ContainsKey(targetHash) || Visits.GetPendingAdditions().ContainsKey(targetHash)) && !Visits.GetPendingRemovals().ContainsKey(targetHash);
 
                                         if (visitLookup.ContainsKey(targetHash))
                                         {
                                             // MatchVisitId is only written when a saved visit
                                             // exists; otherwise the previous value stays.
-                                            g_loop.MatchVisitId = visitLookup[targetHash].Id;
+                                            row.MatchVisitId = visitLookup[targetHash].Id;
                                         }
 
                                         // HasMatches needs a saved visit, so a pending addition
                                         // alone gives false.
-                                        g_loop.HasMatches = (visitLookup.ContainsKey(targetHash) && visitLookup[targetHash].HasMatches);
-                                        g_loop.SuppressMessages = false;
+                                        row.HasMatches = (visitLookup.ContainsKey(targetHash) && visitLookup[targetHash].HasMatches);
+                                        row.SuppressMessages = false;
                                     }
                                 }
                             });

@@ -42,7 +42,7 @@ namespace RalteLix.ViewModels.Partials
                     Task.Run(async () =>
                     {
                         var v = await Visits.Visits(false);
-                        var visitLookup = v.Where(v_innerloop => v_innerloop.VisitType == (int)VisitSummaryType.ToGround).ToDictionary(v_innerloop => v_innerloop.GroundId);
+                        var visitLookup = v.Where(visit => visit.VisitType == (int)VisitSummaryType.ToGround).ToDictionary(visit => visit.GroundId);
 
                         Device.BeginInvokeOnMainThread(
                             delegate

@@ -375,7 +375,6 @@ namespace RalteLix.ViewModels.Partials
                     // for saving.
                     MemoryStream msFile = new MemoryStream();
                     file.GetStream().CopyTo(msFile);
-                    msFile.Position = 0;
 
                     PhotoPlaceholderViewModel photoPlaceholder = new PhotoPlaceholderViewModel()
                     {

@@ -216,7 +216,6 @@ namespace RalteLix.ViewModels.Partials
                     // a fresh stream over the copied bytes.
                     var msFile = new MemoryStream();
                     file.GetStream().CopyTo(msFile);
-                    msFile.Position = 0;
 
                     Photos.Add(new PhotoPlaceholderViewModel
                     {

@@ -111,7 +111,6 @@ namespace RalteLix.ViewModels.Profile
                 var byteStream = new MemoryStream();
                 selectedPhoto.GetStream().CopyTo(byteStream);
                 avatarImage = byteStream.ToArray();
-                byteStream.Position = 0;
                 MyPhoto = ImageSource.FromStream(() => new MemoryStream(byteStream.ToArray()));
                 IsDirty = true;
                 CanSave = true;

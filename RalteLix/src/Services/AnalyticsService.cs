@@ -74,7 +74,7 @@ namespace RalteLix.Services
             var stats = new UserSummaryStatistics();
             matches = matches ?? new List<VisitInstance>();
 
-            if (matches != null && matches.Count > 0)
+            if (matches.Count > 0)
             {
                 var allClubs = matches.Select(m => m.ClubVisitingId).Union(matches.Select(m => m.ClubHomeId));
 

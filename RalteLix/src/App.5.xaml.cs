@@ -46,7 +46,7 @@ namespace RalteLix
             // navigation below starts only after that.
             try
             {
-                await Device.InvokeOnMainThreadAsync(() => LoadMockDataAsync());
+                await Device.InvokeOnMainThreadAsync(() => MockDataLoader());
             }
             catch (Exception ex)
             {
@@ -56,12 +56,7 @@ namespace RalteLix
             await NavigationService.NavigateAsync(ApplicationPageNames.WelcomeFlyoutDetailPage);
         }
 
-        private async void MockDataLoader()
-        {
-            await LoadMockDataAsync();
-        }
-
-        private async Task LoadMockDataAsync()
+        private async Task MockDataLoader()
         {
             // An id of 0 means no local user exists yet, so one is created on first run only.
             if (UserManagerService.GetAppUserId() == 0)

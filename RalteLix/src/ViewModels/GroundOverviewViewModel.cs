@@ -599,6 +599,8 @@ namespace RalteLix.ViewModels
                 }
                 catch (Exception ex)
                 {
+                    Microsoft.AppCenter.Crashes.Crashes.TrackError(ex);
+                    Device.BeginInvokeOnMainThread(() => IsLoading = false);
                 }
             });
 

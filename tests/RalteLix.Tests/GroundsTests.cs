@@ -189,6 +189,26 @@ namespace RalteLix.Tests
         }
 
         [Fact]
+        public void GroundPage_UntickingTheMatchOfALoggedMatchRemovesItsVisit_AndAGroundThatFailsToLoadStopsLoading()
+        {
+            using var app = new AppSession();
+            OpenGrounds(app);
+            app.Resolve<IVisitsService>().AddVisitsInstance(new VisitInstance { GroundId = 3, ClubHomeId = 3, ClubVisitingId = 1, Date = new DateTime(2025, 9, 6) }).Wait();
+            Assert.Equal(new[] { 3 }, VisitedGrounds(app, 1));
+            app.Host.FindAndTap("Search");
+            Search(app, "york");
+            app.Host.FindAndTap("Riverside Lane");
+
+            TapBox(app, "For a match");
+            var screen = app.Host.FindAndTap("Save");
+            Assert.DoesNotContain("[Save]", screen);
+            Assert.Empty(VisitedGrounds(app, 1));
+
+            app.Host.OnLoop(() => { ((App)app.Host.App).NavigationService.NavigateAsync("GroundOverviewPage", new Prism.Navigation.NavigationParameters { { "groundId", 999 } }); });
+            Assert.DoesNotContain("(busy)", app.Host.Screen());
+        }
+
+        [Fact]
         public void GroundPage_ListsItsReviews_AndDeletesOwnFromTheOptions()
         {
             using var app = new AppSession();

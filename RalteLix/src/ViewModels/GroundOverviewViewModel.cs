@@ -404,8 +404,10 @@ namespace RalteLix.ViewModels
                             AsMatch = true;
                             OriginalVisitedAsMatch = true;
                             // Any non-empty value makes SaveChanges treat a match visit as already
-                            // present, so ticking AsMatch does not add another one.
-                            OriginalMatchId = "placeholder";
+                            // present, so ticking AsMatch does not add another one. A visit id that
+                            // LoadData found is kept, as removing the visit needs it.
+                            if (string.IsNullOrEmpty(OriginalMatchId))
+                                OriginalMatchId = "placeholder";
                             CheckIfDirty();
                         }
 

@@ -674,8 +674,8 @@ namespace RalteLix.ViewModels
             await Task.Run(async () =>
             {
                 // Tour changes are applied before match changes, each only when the flag differs
-                // from its original. A failed add returns an empty string, which is stored as the
-                // new original id.
+                // from its original. A failed add returns an empty string, which leaves the type
+                // unvisited, so the page stays dirty.
                 if (IsDirty)
                 {
                     // Originally wasn't visited as a tour, but now is. Add
@@ -684,7 +684,7 @@ namespace RalteLix.ViewModels
                         // The returned id becomes the new original, so a later untick removes this
                         // visit.
                         TourVisitId = await ApplyUpdatesToServer(2, true);
-                        OriginalVisitedAsTour = true;
+                        OriginalVisitedAsTour = !string.IsNullOrEmpty(TourVisitId);
                         OriginalTourId = TourVisitId;
                     }
 
@@ -700,7 +700,7 @@ namespace RalteLix.ViewModels
                     if (string.IsNullOrEmpty(OriginalMatchId) && AsMatch is true)
                     {
                         MatchVisitId = await ApplyUpdatesToServer(1, true);
-                        OriginalVisitedAsMatch = true;
+                        OriginalVisitedAsMatch = !string.IsNullOrEmpty(MatchVisitId);
                         OriginalMatchId = MatchVisitId;
                     }
                     // Originally was visited as a match, but now isn't. Remove
@@ -723,11 +723,14 @@ namespace RalteLix.ViewModels
 
                 Device.BeginInvokeOnMainThread(() =>
                 {
-                    // IsDirty is cleared on the main thread after saving, whatever each server
-                    // call returned.
-                    IsDirty = false;
+                    // IsDirty is worked out again on the main thread after saving, so a failed add
+                    // leaves the page dirty and is reported as an error.
+                    CheckIfDirty();
                     IsSaving = false;
-                    ToastSvc.RaiseSuccess("Your grounds have been updated");
+                    if (IsDirty)
+                        ToastSvc.RaiseError("Sorry, please try that again");
+                    else
+                        ToastSvc.RaiseSuccess("Your grounds have been updated");
                 });
             });
         }

@@ -148,12 +148,12 @@ namespace RalteLix.ViewModels.Partials
 
 
 
-            // The map centres on the last mapped visit. MappedVisits must hold at least one entry,
-            // because Last() throws on an empty sequence.
+            // The map centres on the last mapped visit, or on the default position when the
+            // season has none.
             var lastConfirmedVisit = _seasonStats
                                                 .MappedVisits
                                                 .Select(mp => new Xamarin.Forms.BetterMaps.Position(mp.Lat, mp.Long))
-                                                .Last();
+                                                .LastOrDefault();
 
             TotalPins = _locations.Count();
             // The visible area is a 500-mile radius around the last mapped visit.
